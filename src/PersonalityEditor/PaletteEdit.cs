@@ -1,0 +1,811 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using System.Drawing.Drawing2D;
+using System.Media;
+using System.Runtime.ExceptionServices;
+
+namespace PersonalityEditor
+{
+    public partial class PaletteEdit : Form
+    {
+        public CFPalette m_macCur;
+        public ArrayList m_arpalList;
+        public ArrayList m_arbyDMX;
+        public ArrayList m_arsDMX;
+        public ArrayList m_arbyDMXList;
+        private Button btnSwop;
+        private DataGridViewTextBoxColumn colPalName;
+        private bool m_blbMacro;
+
+        private IContainer components;
+
+        private DataGridView dgvActionList;
+
+        private GroupBox groupBox1;
+
+        private Button btnDelAction;
+
+        private Label label4;
+
+        private Label label2;
+
+        private Button btnRemoveDMXNO;
+
+        private TextBox tbMacroName;
+
+        private Button btnAddDMXNO;
+
+        private ListBox lbDMXNO;
+
+        private Label label3;
+
+        private ListBox lbPalette;
+
+        private Button btnDelete;
+
+        private Button btnNew;
+
+        private ImageList imageList1;
+
+        private Label labPalList;
+
+        public PaletteEdit()
+        {
+            int num = 255;
+            try
+            {
+                this.InitializeComponent();
+                this.m_arbyDMX = new ArrayList();
+                this.m_arpalList = new ArrayList();
+                this.m_arsDMX = new ArrayList();
+                this.m_arbyDMXList = new ArrayList();
+                this.m_blbMacro = true;
+                this.dgvActionList.Rows[0].Height = 35;
+                DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn dataGridViewNumericUpDownColumn = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
+                dataGridViewNumericUpDownColumn.HeaderText = "素材编号";
+                dataGridViewNumericUpDownColumn.ReadOnly = true;
+                dataGridViewNumericUpDownColumn.Maximum = num;
+                this.dgvActionList.Columns.Insert(0, dataGridViewNumericUpDownColumn);
+            }
+            catch
+            {
+                base.Dispose(true);
+                throw;
+            }
+        }
+
+        private void DisposeComponents()
+        {
+            if (this.components != null)
+            {
+                this.components.Dispose();
+            }
+        }
+
+        private void InitializeComponent()
+        {
+            this.components = new Container();
+            this.dgvActionList = new DataGridView();
+            this.colPalName = new DataGridViewTextBoxColumn();
+            this.groupBox1 = new GroupBox();
+            this.btnSwop = new Button();
+            this.btnDelAction = new Button();
+            this.label4 = new Label();
+            this.label2 = new Label();
+            this.btnRemoveDMXNO = new Button();
+            this.tbMacroName = new TextBox();
+            this.btnAddDMXNO = new Button();
+            this.lbDMXNO = new ListBox();
+            this.label3 = new Label();
+            this.lbPalette = new ListBox();
+            this.btnDelete = new Button();
+            this.btnNew = new Button();
+            this.imageList1 = new ImageList(this.components);
+            this.labPalList = new Label();
+            ((ISupportInitialize)this.dgvActionList).BeginInit();
+            this.groupBox1.SuspendLayout();
+            base.SuspendLayout();
+            this.dgvActionList.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+            this.dgvActionList.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            this.dgvActionList.Columns.AddRange(new DataGridViewColumn[]
+            {
+                this.colPalName
+            });
+            this.dgvActionList.Enabled = false;
+            this.dgvActionList.Location = new Point(227, 84);
+            this.dgvActionList.MultiSelect = false;
+            this.dgvActionList.Name = "dgvActionList";
+            this.dgvActionList.RowTemplate.Height = 35;
+            this.dgvActionList.SelectionMode = DataGridViewSelectionMode.CellSelect;
+            this.dgvActionList.Size = new Size(442, 281);
+            this.dgvActionList.TabIndex = 87;
+            this.dgvActionList.RowsAdded += new DataGridViewRowsAddedEventHandler(this.dgvActionList_RowsAdded);
+            this.dgvActionList.CellEndEdit += new DataGridViewCellEventHandler(this.dgvActionList_CellEndEdit);
+            this.colPalName.HeaderText = "名称";
+            this.colPalName.Name = "colPalName";
+            this.colPalName.Resizable = DataGridViewTriState.True;
+            this.colPalName.SortMode = DataGridViewColumnSortMode.NotSortable;
+            this.groupBox1.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+            this.groupBox1.BackColor = Color.Silver;
+            this.groupBox1.Controls.Add(this.btnSwop);
+            this.groupBox1.Controls.Add(this.dgvActionList);
+            this.groupBox1.Controls.Add(this.btnDelAction);
+            this.groupBox1.Controls.Add(this.label4);
+            this.groupBox1.Controls.Add(this.label2);
+            this.groupBox1.Controls.Add(this.btnRemoveDMXNO);
+            this.groupBox1.Controls.Add(this.tbMacroName);
+            this.groupBox1.Controls.Add(this.btnAddDMXNO);
+            this.groupBox1.Controls.Add(this.lbDMXNO);
+            this.groupBox1.Controls.Add(this.label3);
+            this.groupBox1.Location = new Point(172, 15);
+            this.groupBox1.Name = "groupBox1";
+            this.groupBox1.Size = new Size(680, 422);
+            this.groupBox1.TabIndex = 83;
+            this.groupBox1.TabStop = false;
+            this.groupBox1.Text = "编辑调色盘";
+            this.btnSwop.Enabled = false;
+            this.btnSwop.Location = new Point(165, 198);
+            this.btnSwop.Name = "btnSwop";
+            this.btnSwop.Size = new Size(55, 55);
+            this.btnSwop.TabIndex = 88;
+            this.btnSwop.Text = "<<\r\n>>";
+            this.btnSwop.UseVisualStyleBackColor = true;
+            this.btnSwop.Click += new EventHandler(this.btnSwop_Click);
+            this.btnDelAction.Anchor = (AnchorStyles.Bottom | AnchorStyles.Left);
+            this.btnDelAction.Enabled = false;
+            this.btnDelAction.Location = new Point(227, 372);
+            this.btnDelAction.Name = "btnDelAction";
+            this.btnDelAction.Size = new Size(146, 40);
+            this.btnDelAction.TabIndex = 85;
+            this.btnDelAction.Text = "删除素材";
+            this.btnDelAction.UseVisualStyleBackColor = true;
+            this.btnDelAction.Click += new EventHandler(this.btnDelAction_Click);
+            this.label4.AutoSize = true;
+            this.label4.Location = new Point(224, 62);
+            this.label4.Name = "label4";
+            this.label4.Size = new Size(56, 18);
+            this.label4.TabIndex = 78;
+            this.label4.Text = "调色盘";
+            this.label2.AutoSize = true;
+            this.label2.Location = new Point(6, 30);
+            this.label2.Name = "label2";
+            this.label2.Size = new Size(88, 18);
+            this.label2.TabIndex = 71;
+            this.label2.Text = "调色盘名称";
+            this.btnRemoveDMXNO.Enabled = false;
+            this.btnRemoveDMXNO.Location = new Point(165, 141);
+            this.btnRemoveDMXNO.Name = "btnRemoveDMXNO";
+            this.btnRemoveDMXNO.Size = new Size(55, 55);
+            this.btnRemoveDMXNO.TabIndex = 77;
+            this.btnRemoveDMXNO.Text = "<<";
+            this.btnRemoveDMXNO.UseVisualStyleBackColor = true;
+            this.btnRemoveDMXNO.Click += new EventHandler(this.btnRemoveDMXNO_Click);
+            this.tbMacroName.Enabled = false;
+            this.tbMacroName.Location = new Point(101, 26);
+            this.tbMacroName.Name = "tbMacroName";
+            this.tbMacroName.Size = new Size(139, 26);
+            this.tbMacroName.TabIndex = 72;
+            this.tbMacroName.TextChanged += new EventHandler(this.tbMacroName_TextChanged);
+            this.btnAddDMXNO.Enabled = false;
+            this.btnAddDMXNO.Location = new Point(165, 84);
+            this.btnAddDMXNO.Name = "btnAddDMXNO";
+            this.btnAddDMXNO.Size = new Size(55, 55);
+            this.btnAddDMXNO.TabIndex = 76;
+            this.btnAddDMXNO.Text = ">>";
+            this.btnAddDMXNO.UseVisualStyleBackColor = true;
+            this.btnAddDMXNO.Click += new EventHandler(this.btnAddDMXNO_Click);
+            this.lbDMXNO.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left);
+            this.lbDMXNO.Enabled = false;
+            this.lbDMXNO.FormattingEnabled = true;
+            this.lbDMXNO.ItemHeight = 18;
+            this.lbDMXNO.Location = new Point(9, 84);
+            this.lbDMXNO.Name = "lbDMXNO";
+            this.lbDMXNO.Size = new Size(150, 328);
+            this.lbDMXNO.TabIndex = 73;
+            this.label3.AutoSize = true;
+            this.label3.Location = new Point(6, 62);
+            this.label3.Name = "label3";
+            this.label3.Size = new Size(72, 18);
+            this.label3.TabIndex = 74;
+            this.label3.Text = "通道列表";
+            this.lbPalette.FormattingEnabled = true;
+            this.lbPalette.ItemHeight = 18;
+            this.lbPalette.Location = new Point(16, 36);
+            this.lbPalette.Name = "lbPalette";
+            this.lbPalette.Size = new Size(138, 292);
+            this.lbPalette.TabIndex = 79;
+            this.lbPalette.SelectedIndexChanged += new EventHandler(this.lbMacro_SelectedIndexChanged);
+            this.btnDelete.BackColor = Color.RoyalBlue;
+            this.btnDelete.Cursor = Cursors.Hand;
+            this.btnDelete.ForeColor = Color.White;
+            this.btnDelete.Location = new Point(13, 392);
+            this.btnDelete.Name = "btnDelete";
+            this.btnDelete.Size = new Size(141, 45);
+            this.btnDelete.TabIndex = 82;
+            this.btnDelete.Text = "删除调色盘";
+            this.btnDelete.UseVisualStyleBackColor = false;
+            this.btnDelete.Click += new EventHandler(this.btnDelete_Click);
+            this.btnNew.BackColor = Color.RoyalBlue;
+            this.btnNew.Cursor = Cursors.Hand;
+            this.btnNew.ForeColor = Color.White;
+            this.btnNew.Location = new Point(13, 341);
+            this.btnNew.Name = "btnNew";
+            this.btnNew.Size = new Size(141, 45);
+            this.btnNew.TabIndex = 81;
+            this.btnNew.Text = "新建调色盘";
+            this.btnNew.UseVisualStyleBackColor = false;
+            this.btnNew.Click += new EventHandler(this.btnNew_Click);
+            this.imageList1.ColorDepth = ColorDepth.Depth8Bit;
+            this.imageList1.ImageSize = new Size(1, 32);
+            this.imageList1.TransparentColor = Color.Transparent;
+            this.labPalList.AutoSize = true;
+            this.labPalList.Location = new Point(13, 15);
+            this.labPalList.Name = "labPalList";
+            this.labPalList.Size = new Size(88, 18);
+            this.labPalList.TabIndex = 80;
+            this.labPalList.Text = "调色盘列表";
+            base.AutoScaleMode = AutoScaleMode.None;
+            base.BackColor = Color.Silver;
+            base.ClientSize = new Size(865, 453);
+            base.Controls.Add(this.groupBox1);
+            base.Controls.Add(this.lbPalette);
+            base.Controls.Add(this.btnDelete);
+            base.Controls.Add(this.btnNew);
+            base.Controls.Add(this.labPalList);
+            base.Font = new Font("Arial", 12f, FontStyle.Regular, GraphicsUnit.Point, 0);
+            base.Margin = new Padding(4);
+            base.Name = "PaletteEdit";
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            base.StartPosition = FormStartPosition.CenterScreen;
+            this.Text = "调色盘编辑器";
+            base.FormClosing += new FormClosingEventHandler(this.PaletteEdit_FormClosing);
+            ((ISupportInitialize)this.dgvActionList).EndInit();
+            this.groupBox1.ResumeLayout(false);
+            this.groupBox1.PerformLayout();
+            base.ResumeLayout(false);
+            base.PerformLayout();
+        }
+
+        private void fnWriteDMXPro()
+        {
+            CFPalette curCPalette = this.m_macCur;
+            if (curCPalette != null)
+            {
+                curCPalette.m_arVal.Clear();
+                int i = 0;
+                if (0 < this.dgvActionList.Rows.Count)
+                {
+                    do
+                    {
+                        if ((this.dgvActionList.Rows[i].Cells[0].Value != null))
+                        {
+                            int j = 0;
+                            if (0 < this.m_macCur.m_arDMX.Count)
+                            {
+                                do
+                                {
+                                    byte b = byte.Parse(this.dgvActionList.Rows[i].Cells[j + 2].Value.ToString());
+                                    this.m_macCur.m_arVal.Add(b);
+                                    j = j + 1;
+                                }
+                                while (j < this.m_macCur.m_arDMX.Count);
+                            }
+                        }
+                        i = i + 1;
+                    }
+                    while (i < this.dgvActionList.Rows.Count);
+                }
+            }
+        }
+
+        private void PaletteEdit_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if ((e.CloseReason == CloseReason.UserClosing))
+            {
+                e.Cancel = true;
+                this.Hide();
+                this.lbPalette.SelectedIndex = -1;
+            }
+        }
+
+        private void btnNew_Click(object sender, EventArgs e)
+        {
+            CFPalette cfPalette = new CFPalette();
+            cfPalette.m_arDMX = new ArrayList();
+            cfPalette.m_arName = new ArrayList();
+            cfPalette.m_arPal = new ArrayList();
+            cfPalette.m_arVal = new ArrayList();
+            cfPalette.m_sName = "新调色盘";
+            cfPalette.m_iIndex = this.lbPalette.Items.Count;
+            this.m_arpalList.Add(cfPalette);
+            this.lbPalette.Items.Add(cfPalette.m_sName);
+            this.lbPalette.SelectedIndex = cfPalette.m_iIndex;
+        }
+
+        private void btnDelete_Click(object sender, EventArgs e)
+        {
+            if ((this.lbPalette.SelectedIndex >= 0))
+            {
+                int index = this.lbPalette.SelectedIndex;
+                this.lbPalette.SelectedIndex = -1;
+                this.lbPalette.Items.RemoveAt(index);
+                this.m_arpalList.RemoveAt(index);
+                int i = index;
+                if (index < this.m_arpalList.Count)
+                {
+                    do
+                    {
+                        ((CFPalette)this.m_arpalList[i]).m_iIndex = i;
+                        i = i + 1;
+                    }
+                    while (i < this.m_arpalList.Count);
+                }
+            }
+        }
+
+        private void lbMacro_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if ((this.m_blbMacro))
+            {
+                if ((this.lbPalette.SelectedIndex >= 0))
+                {
+                    this.m_macCur = (CFPalette)this.m_arpalList[this.lbPalette.SelectedIndex];
+                    if (!(this.tbMacroName.Enabled))
+                    {
+                        this.tbMacroName.Enabled = true;
+                        this.lbDMXNO.Enabled = true;
+                        this.btnAddDMXNO.Enabled = true;
+                        this.btnRemoveDMXNO.Enabled = true;
+                        this.btnSwop.Enabled = true;
+                        this.dgvActionList.Enabled = true;
+                        this.btnDelAction.Enabled = true;
+                    }
+                    this.tbMacroName.Text = this.m_macCur.m_sName;
+                    this.fnSetDMXList();
+                    this.fnSetDataGridViewCellEnable();
+                }
+                else
+                {
+                    this.m_macCur = null;
+                    this.tbMacroName.Enabled = false;
+                    this.tbMacroName.Text = "";
+                    this.lbDMXNO.Enabled = false;
+                    this.lbDMXNO.Items.Clear();
+                    this.btnAddDMXNO.Enabled = false;
+                    this.btnRemoveDMXNO.Enabled = false;
+                    this.btnSwop.Enabled = false;
+                    this.dgvActionList.Enabled = false;
+                    this.dgvActionList.Rows.Clear();
+                    if (2 < this.dgvActionList.Columns.Count)
+                    {
+                        do
+                        {
+                            this.dgvActionList.Columns.RemoveAt(2);
+                        }
+                        while (2 < this.dgvActionList.Columns.Count);
+                    }
+                    this.btnDelAction.Enabled = false;
+                }
+            }
+        }
+
+        private void fnSetDataGridViewCellEnable()
+        {
+            CFPalette curCPalette = this.m_macCur;
+            if (curCPalette != null)
+            {
+                int count = curCPalette.m_arDMX.Count;
+                int i = 0;
+                if (0 < this.m_macCur.m_arPal.Count)
+                {
+                    int num = 0;
+                    do
+                    {
+                        object[] array = new object[this.m_macCur.m_arDMX.Count + 2];
+                        array[0] = (byte)this.m_macCur.m_arPal[i];
+                        array[1] = (string)this.m_macCur.m_arName[i];
+                        int j = 0;
+                        if (0 < count)
+                        {
+                            do
+                            {
+                                byte b = (byte)this.m_macCur.m_arVal[num + j];
+                                array[j + 2] = b;
+                                j = j + 1;
+                            }
+                            while (j < count);
+                        }
+                        this.dgvActionList.Rows.Add(array);
+                        int k = 0;
+                        if (0 < this.dgvActionList.Columns.Count)
+                        {
+                            do
+                            {
+                                this.dgvActionList.Rows[i].Cells[k].ReadOnly = false;
+                                k = k + 1;
+                            }
+                            while (k < this.dgvActionList.Columns.Count);
+                        }
+                        i = i + 1;
+                        num = count + num;
+                    }
+                    while (i < this.m_macCur.m_arPal.Count);
+                }
+                if ((this.m_macCur.m_arDMX.Count == 0))
+                {
+                    this.dgvActionList.Columns[0].ReadOnly = true;
+                    this.dgvActionList.Columns[1].ReadOnly = true;
+                }
+                else
+                {
+                    this.dgvActionList.Columns[0].ReadOnly = false;
+                    this.dgvActionList.Columns[1].ReadOnly = false;
+                }
+            }
+        }
+
+        private void fnSetDMXList()
+        {
+            this.m_arbyDMXList.Clear();
+            this.lbDMXNO.Items.Clear();
+            if ((this.m_macCur != null))
+            {
+                if (0 < this.m_arbyDMX.Count)
+                {
+                    int i = 0;
+                    byte b;
+                    do
+                    {
+                        b = (byte)this.m_arbyDMX[i];
+                        bool used = false;
+                        int j = 0;
+                        if (0 < this.m_macCur.m_arDMX.Count)
+                        {
+                            byte b2;
+                            do
+                            {
+                                b2 = (byte)this.m_macCur.m_arDMX[j];
+                                if ((b == b2))
+                                {
+                                    used = true;
+                                    break;
+                                }
+                                j = j + 1;
+                            }
+                            while (j < this.m_macCur.m_arDMX.Count);
+                        }
+                        if (!used)
+                        {
+                            byte b3 = b;
+                            this.lbDMXNO.Items.Add(b3 + ":" + this.m_arsDMX[i]);
+                            this.m_arbyDMXList.Add(b);
+                        }
+                        i = i + 1;
+                    }
+                    while (i < this.m_arbyDMX.Count);
+                }
+                this.dgvActionList.Rows.Clear();
+                if (2 < this.dgvActionList.Columns.Count)
+                {
+                    do
+                    {
+                        this.dgvActionList.Columns.RemoveAt(2);
+                    }
+                    while (2 < this.dgvActionList.Columns.Count);
+                }
+                int num = 0;
+                if (0 < this.m_macCur.m_arDMX.Count)
+                {
+                    do
+                    {
+                        byte b2 = (byte)this.m_macCur.m_arDMX[num];
+                        bool flag = true;
+                        int j = 0;
+                        if (0 < this.m_arbyDMX.Count)
+                        {
+                            byte b;
+                            do
+                            {
+                                b = (byte)this.m_arbyDMX[j];
+                                if ((b2 == b))
+                                {
+                                    flag = false;
+                                    break;
+                                }
+                                j = j + 1;
+                            }
+                            while (j < this.m_arbyDMX.Count);
+                        }
+                        DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn dataGridViewNumericUpDownColumn = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
+                        if ((flag))
+                        {
+                            dataGridViewNumericUpDownColumn.HeaderText = "未找到 : " + b2;
+                            dataGridViewNumericUpDownColumn.DefaultCellStyle.BackColor = Color.Red;
+                            dataGridViewNumericUpDownColumn.DefaultCellStyle.ForeColor = Color.White;
+                        }
+                        else
+                        {
+                            dataGridViewNumericUpDownColumn.HeaderText = b2 + ":" + this.m_arsDMX[j];
+                        }
+                        dataGridViewNumericUpDownColumn.ReadOnly = true;
+                        dataGridViewNumericUpDownColumn.Maximum = 255;
+                        this.dgvActionList.Columns.Add(dataGridViewNumericUpDownColumn);
+                        num = num + 1;
+                    }
+                    while (num < this.m_macCur.m_arDMX.Count);
+                }
+            }
+        }
+
+        private void tbMacroName_TextChanged(object sender, EventArgs e)
+        {
+            int num = 0;
+            if ((this.m_macCur != null))
+            {
+                if ((this.tbMacroName.Text.Contains(";") || this.tbMacroName.Text.Contains("\"") || this.tbMacroName.Text.Contains("'")))
+                {
+                    this.tbMacroName.Text = this.tbMacroName.Text.Replace(';', '_');
+                    this.tbMacroName.Text = this.tbMacroName.Text.Replace('"', '_');
+                    this.tbMacroName.Text = this.tbMacroName.Text.Replace('\'', '_');
+                }
+                int i = 0;
+                if (0 < this.tbMacroName.Text.Length)
+                {
+                    do
+                    {
+                        if ((this.tbMacroName.Text[i] > 255u))
+                        {
+                            num += 2;
+                        }
+                        else
+                        {
+                            num++;
+                        }
+                        if (num > 32)
+                        {
+                            this.tbMacroName.Text = this.tbMacroName.Text.Substring(0, i);
+                            MessageBox.Show("字符串长度必须小于 32");
+                            break;
+                        }
+                        i++;
+                    }
+                    while (i < this.tbMacroName.Text.Length);
+                }
+                this.m_macCur.m_sName = this.tbMacroName.Text;
+                this.m_blbMacro = false;
+                CFPalette curCPalette = this.m_macCur;
+                this.lbPalette.Items[curCPalette.m_iIndex] = curCPalette.m_sName;
+                this.m_blbMacro = true;
+                this.tbMacroName.SelectionStart = this.tbMacroName.Text.Length;
+            }
+        }
+
+        private void btnAddDMXNO_Click(object sender, EventArgs e)
+        {
+            int num = 255;
+            if ((this.m_macCur != null && this.lbDMXNO.SelectedIndex >= 0))
+            {
+                int selectedIndex = this.lbDMXNO.SelectedIndex;
+                this.lbDMXNO.SelectedIndex = -1;
+                byte b = (byte)this.m_arbyDMXList[selectedIndex];
+                this.m_macCur.m_arDMX.Add(b);
+                DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn dataGridViewNumericUpDownColumn = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
+                string text = "";
+                int i = 0;
+                if (0 < this.m_arbyDMX.Count)
+                {
+                    do
+                    {
+                        if ((b == (byte)this.m_arbyDMX[i]))
+                        {
+                            text = (string)this.m_arsDMX[i];
+                        }
+                        i = i + 1;
+                    }
+                    while (i < this.m_arbyDMX.Count);
+                }
+                this.m_arbyDMXList.RemoveAt(selectedIndex);
+                this.lbDMXNO.Items.RemoveAt(selectedIndex);
+                byte b2 = b;
+                dataGridViewNumericUpDownColumn.HeaderText = b2 + ":" + text;
+                dataGridViewNumericUpDownColumn.Maximum = num;
+                dataGridViewNumericUpDownColumn.ReadOnly = true;
+                this.dgvActionList.Columns.Add(dataGridViewNumericUpDownColumn);
+                int j = 0;
+                if (0 < this.dgvActionList.Rows.Count)
+                {
+                    do
+                    {
+                        if (this.dgvActionList.Rows[j].Cells[0].ReadOnly)
+                        {
+                            this.dgvActionList.Rows[j].Cells[0].ReadOnly = false;
+                        }
+                        if ((this.dgvActionList.Rows[j].Cells[0].Value == null))
+                        {
+                            if ((this.dgvActionList.Rows[j].Cells[this.m_macCur.m_arDMX.Count + 1].Value != null))
+                            {
+                                this.dgvActionList.Rows[j].Cells[this.m_macCur.m_arDMX.Count + 1].Value = null;
+                            }
+                            this.dgvActionList.Rows[j].Cells[this.m_macCur.m_arDMX.Count + 1].ReadOnly = true;
+                        }
+                        else
+                        {
+                            this.dgvActionList.Rows[j].Cells[this.m_macCur.m_arDMX.Count + 1].ReadOnly = false;
+                            this.dgvActionList.Rows[j].Cells[this.m_macCur.m_arDMX.Count + 1].Value = (byte)0;
+                        }
+                        j = j + 1;
+                    }
+                    while (j < this.dgvActionList.Rows.Count);
+                }
+                this.fnWriteDMXPro();
+            }
+        }
+
+        private void btnRemoveDMXNO_Click(object sender, EventArgs e)
+        {
+            if ((this.m_macCur != null && this.dgvActionList.SelectedCells.Count > 0))
+            {
+                int columnIndex = this.dgvActionList.SelectedCells[0].ColumnIndex;
+                if (columnIndex > 1)
+                {
+                    byte b = (byte)this.m_macCur.m_arDMX[columnIndex - 2];
+                    if (!(this.dgvActionList.Columns[columnIndex].HeaderText.Substring(0, 1).Equals("未")))
+                    {
+                        this.m_arbyDMXList.Add(b);
+                        int i = 0;
+                        if (0 < this.m_arbyDMX.Count)
+                        {
+                            do
+                            {
+                                if ((byte)this.m_arbyDMX[i] == b)
+                                {
+                                    this.lbDMXNO.Items.Add(b + ":" + this.m_arsDMX[i]);
+                                    break;
+                                }
+                                i = i + 1;
+                            }
+                            while (i < this.m_arbyDMX.Count);
+                        }
+                    }
+                    this.dgvActionList.Columns.RemoveAt(columnIndex);
+                    this.m_macCur.m_arDMX.RemoveAt(columnIndex - 2);
+                    this.m_macCur.m_arVal.Clear();
+                    if ((this.m_macCur.m_arDMX.Count == 0))
+                    {
+                        this.dgvActionList.Rows.Clear();
+                        this.dgvActionList.Rows[0].Cells[0].ReadOnly = true;
+                        this.dgvActionList.Rows[0].Cells[1].ReadOnly = true;
+                    }
+                    else
+                    {
+                        this.fnWriteDMXPro();
+                    }
+                }
+            }
+        }
+
+        private void dgvActionList_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
+        {
+            int num = 1;
+            if (1 < this.dgvActionList.Columns.Count)
+            {
+                do
+                {
+                    this.dgvActionList.Rows[this.dgvActionList.Rows.Count - 1].Cells[num].ReadOnly = true;
+                    num = num + 1;
+                }
+                while (num < this.dgvActionList.Columns.Count);
+            }
+        }
+
+        private void btnDelAction_Click(object sender, EventArgs e)
+        {
+            if ((this.m_macCur != null && this.dgvActionList.SelectedCells.Count > 0))
+            {
+                int rowIndex = this.dgvActionList.SelectedCells[0].RowIndex;
+                if ((this.dgvActionList.Rows[rowIndex].Cells[0].Value != null))
+                {
+                    this.dgvActionList.Rows.RemoveAt(rowIndex);
+                    this.m_macCur.m_arPal.RemoveAt(rowIndex);
+                    this.m_macCur.m_arName.RemoveAt(rowIndex);
+                    this.fnWriteDMXPro();
+                }
+            }
+        }
+
+        public void fnClearAll()
+        {
+            this.m_arpalList.Clear();
+            this.lbPalette.Items.Clear();
+        }
+
+        public void fnAddPTable(CFPalette _palette)
+        {
+            this.lbPalette.Items.Add(_palette.m_sName);
+            this.m_arpalList.Add(_palette);
+        }
+
+        private void btnSwop_Click(object sender, EventArgs e)
+        {
+            if ((this.m_macCur != null && this.lbDMXNO.SelectedIndex >= 0 && this.dgvActionList.SelectedCells.Count > 0))
+            {
+                int columnIndex = this.dgvActionList.SelectedCells[0].ColumnIndex;
+                if (columnIndex > 1)
+                {
+                    byte oldChannel = (byte)this.m_macCur.m_arDMX[columnIndex - 2];
+                    if ((this.dgvActionList.Columns[columnIndex].HeaderText.Substring(0, 1).Equals("未")))
+                    {
+                        this.dgvActionList.Columns[columnIndex].DefaultCellStyle.BackColor = this.dgvActionList.DefaultCellStyle.BackColor;
+                    }
+                    else
+                    {
+                        this.m_arbyDMXList.Add(oldChannel);
+                        int i = 0;
+                        if (0 < this.m_arbyDMX.Count)
+                        {
+                            do
+                            {
+                                if ((byte)this.m_arbyDMX[i] == oldChannel)
+                                {
+                                    this.lbDMXNO.Items.Add(oldChannel + ":" + this.m_arsDMX[i]);
+                                    break;
+                                }
+                                i = i + 1;
+                            }
+                            while (i < this.m_arbyDMX.Count);
+                        }
+                    }
+                    int selectedIndex = this.lbDMXNO.SelectedIndex;
+                    this.lbDMXNO.SelectedIndex = -1;
+                    byte b = (byte)this.m_arbyDMXList[selectedIndex];
+                    this.m_macCur.m_arDMX[columnIndex - 2] = b;
+                    string text = "";
+                    int j = 0;
+                    if (0 < this.m_arbyDMX.Count)
+                    {
+                        do
+                        {
+                            if ((b == (byte)this.m_arbyDMX[j]))
+                            {
+                                text = (string)this.m_arsDMX[j];
+                            }
+                            j = j + 1;
+                        }
+                        while (j < this.m_arbyDMX.Count);
+                    }
+                    this.m_arbyDMXList.RemoveAt(selectedIndex);
+                    this.lbDMXNO.Items.RemoveAt(selectedIndex);
+                    this.dgvActionList.Columns[columnIndex].HeaderText = b + ":" + text;
+                }
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        {
+            if (A_0)
+            {
+                try
+                {
+                    this.DisposeComponents();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+    }
+}
