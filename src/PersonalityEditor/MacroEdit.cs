@@ -688,6 +688,7 @@ namespace PersonalityEditor
 				dgvColumns.Maximum = max;
 				dgvColumns.ReadOnly=true;
 				dgvActionList.Columns.Add(dgvColumns);		// 添加一个同名列标题
+				dgvActionList.Columns[0].ReadOnly=false;
 
 				// 更新每一个项目行的单元格到正确的状态
 				for (i=0;i<dgvActionList.Rows.Count;i++)

@@ -619,6 +619,8 @@ namespace PersonalityEditor
                 dataGridViewNumericUpDownColumn.Maximum = num;
                 dataGridViewNumericUpDownColumn.ReadOnly = true;
                 this.dgvActionList.Columns.Add(dataGridViewNumericUpDownColumn);
+                this.dgvActionList.Columns[0].ReadOnly = false;
+                this.dgvActionList.Columns[1].ReadOnly = false;
                 int j = 0;
                 if (0 < this.dgvActionList.Rows.Count)
                 {
@@ -703,6 +705,68 @@ namespace PersonalityEditor
                     num = num + 1;
                 }
                 while (num < this.dgvActionList.Columns.Count);
+            }
+        }
+
+        private void dgvActionList_CellEndEdit(object sender, DataGridViewCellEventArgs e)
+        {
+            if ((this.m_macCur != null))
+            {
+                DataGridViewRow row = this.dgvActionList.Rows[e.RowIndex];
+                if ((e.ColumnIndex == 0))
+                {
+                    if ((row.Cells[0].Value != null))
+                    {
+                        // 输入素材编号后开放本行其余单元格, 只给新开放的单元格填入初值
+                        int i = 1;
+                        do
+                        {
+                            if (row.Cells[i].ReadOnly)
+                            {
+                                row.Cells[i].ReadOnly = false;
+                                row.Cells[i].Value = (i == 1) ? (object)"" : (object)(byte)0;
+                            }
+                            i = i + 1;
+                        }
+                        while (i < this.dgvActionList.Columns.Count);
+                        byte b = byte.Parse(row.Cells[0].Value.ToString());
+                        if ((e.RowIndex < this.m_macCur.m_arPal.Count))
+                        {
+                            this.m_macCur.m_arPal[e.RowIndex] = b;
+                        }
+                        else
+                        {
+                            this.m_macCur.m_arPal.Add(b);
+                            this.m_macCur.m_arName.Add("");
+                        }
+                        this.fnWriteDMXPro();
+                    }
+                }
+                else if ((e.ColumnIndex == 1))
+                {
+                    int num = 0;
+                    string text = (row.Cells[1].Value == null) ? "" : row.Cells[1].Value.ToString();
+                    // 禁止出现非法字符, 并截掉大于32个半角英文长度的字符串
+                    text = text.Replace(';', '_').Replace('"', '_').Replace('\'', '_');
+                    int i = 0;
+                    while (i < text.Length)
+                    {
+                        num += (text[i] > 255u) ? 2 : 1;
+                        if (num > 32)
+                        {
+                            text = text.Substring(0, i);
+                            MessageBox.Show("字符串长度必须小于 32");
+                            break;
+                        }
+                        i++;
+                    }
+                    row.Cells[1].Value = text;
+                    this.m_macCur.m_arName[e.RowIndex] = text;
+                }
+                else
+                {
+                    this.m_macCur.m_arVal[e.RowIndex * this.m_macCur.m_arDMX.Count + e.ColumnIndex - 2] = byte.Parse(row.Cells[e.ColumnIndex].Value.ToString());
+                }
             }
         }
 

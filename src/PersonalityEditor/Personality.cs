@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Windows.Forms;
-using DMXPropertiesDefinitions;
 
 namespace PersonalityEditor
 {

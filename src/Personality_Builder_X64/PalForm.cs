@@ -288,6 +288,10 @@ namespace Personality_Builder_X64
                 newCell.ReadOnly = true;
 
                 dgvActionList.Columns.Add(newCell);
+                // As when a table with channels is selected, the number and name columns open
+                // (a locked column keeps its cells locked under Mono).
+                dgvActionList.Columns[0].ReadOnly = false;
+                dgvActionList.Columns[1].ReadOnly = false;
 
                 // m_arDMX.Count was already increased, so Count + 1 is the new column's index: a
                 // table going from 2 to 3 channels fills column 4. Rows with a number get 0 in the

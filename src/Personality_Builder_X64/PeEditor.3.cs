@@ -13,7 +13,6 @@ using System.ComponentModel;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
-using MCommons;
 
 namespace Personality_Builder_X64
 {

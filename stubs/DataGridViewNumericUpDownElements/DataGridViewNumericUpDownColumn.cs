@@ -1,0 +1,130 @@
+/*
+ * Stand-in for the DataGridViewNumericUpDownElements library, which no package registry serves.
+ * It holds only what the editors call: a DataGridView column whose cells hold whole numbers and
+ * are edited with a NumericUpDown from 0 to Maximum.
+ */
+using System;
+using System.Windows.Forms;
+
+namespace DataGridViewNumericUpDownElements
+{
+    public class DataGridViewNumericUpDownColumn : DataGridViewColumn
+    {
+        public DataGridViewNumericUpDownColumn() : base(new DataGridViewNumericUpDownCell())
+        {
+        }
+
+        // The editors make these columns read-only and then unlock single cells row by row. Mono
+        // keeps every cell of a read-only column locked, so the flag goes on the cells instead.
+        public override bool ReadOnly
+        {
+            get { return base.ReadOnly; }
+            set
+            {
+                CellTemplate.ReadOnly = value;
+                if (DataGridView != null)
+                    foreach (DataGridViewRow row in DataGridView.Rows)
+                        row.Cells[Index].ReadOnly = value;
+            }
+        }
+
+        public decimal Maximum
+        {
+            get { return ((DataGridViewNumericUpDownCell)CellTemplate).Maximum; }
+            set { ((DataGridViewNumericUpDownCell)CellTemplate).Maximum = value; }
+        }
+    }
+
+    public class DataGridViewNumericUpDownCell : DataGridViewTextBoxCell
+    {
+        public decimal Maximum = 100;
+
+        public override Type EditType { get { return typeof(DataGridViewNumericUpDownEditingControl); } }
+
+        public override Type ValueType { get { return typeof(int); } }
+
+        // Mono reads the new-row placeholder as empty until its edit has ended, after CellEndEdit.
+        // The cell keeps what was put in it there, so the editors' handlers read it back.
+        private object m_newRowValue;
+
+        public override object Clone()
+        {
+            DataGridViewNumericUpDownCell cell = (DataGridViewNumericUpDownCell)base.Clone();
+            cell.Maximum = Maximum;
+            cell.m_newRowValue = null;
+            return cell;
+        }
+
+        protected override object GetValue(int rowIndex)
+        {
+            object value = base.GetValue(rowIndex);
+            return (value == null && DataGridView != null && rowIndex == DataGridView.NewRowIndex) ? m_newRowValue : value;
+        }
+
+        protected override bool SetValue(int rowIndex, object value)
+        {
+            if (DataGridView != null && rowIndex == DataGridView.NewRowIndex)
+                m_newRowValue = value;
+            return base.SetValue(rowIndex, value);
+        }
+
+        public override void InitializeEditingControl(int rowIndex, object initialFormattedValue, DataGridViewCellStyle dataGridViewCellStyle)
+        {
+            // The text box cell's own set-up would put a text box in place of the NumericUpDown.
+            DataGridViewNumericUpDownEditingControl editor = (DataGridViewNumericUpDownEditingControl)DataGridView.EditingControl;
+            decimal value;
+            decimal.TryParse(Convert.ToString(initialFormattedValue), out value);
+            editor.Minimum = 0;
+            editor.Maximum = Maximum;
+            editor.Value = Math.Max(0, Math.Min(Maximum, value));
+            editor.EditingControlDataGridView = DataGridView;
+            editor.EditingControlRowIndex = rowIndex;
+            editor.EditingControlValueChanged = false;
+        }
+    }
+
+    public class DataGridViewNumericUpDownEditingControl : NumericUpDown, IDataGridViewEditingControl
+    {
+        public DataGridView EditingControlDataGridView { get; set; }
+        public int EditingControlRowIndex { get; set; }
+        public bool EditingControlValueChanged { get; set; }
+        public Cursor EditingPanelCursor { get { return Cursors.Default; } }
+        public bool RepositionEditingControlOnValueChange { get { return false; } }
+
+        public object EditingControlFormattedValue
+        {
+            get { return ((int)Value).ToString(); }
+            set { Value = decimal.Parse(value.ToString()); }
+        }
+
+        public void ApplyCellStyleToEditingControl(DataGridViewCellStyle dataGridViewCellStyle)
+        {
+            Font = dataGridViewCellStyle.Font;
+        }
+
+        public bool EditingControlWantsInputKey(Keys keyData, bool dataGridViewWantsInputKey)
+        {
+            Keys key = keyData & Keys.KeyCode;
+            return key == Keys.Up || key == Keys.Down || key == Keys.Left || key == Keys.Right || key == Keys.Home || key == Keys.End || !dataGridViewWantsInputKey;
+        }
+
+        public object GetEditingControlFormattedValue(DataGridViewDataErrorContexts context)
+        {
+            return EditingControlFormattedValue;
+        }
+
+        public void PrepareEditingControlForEdit(bool selectAll)
+        {
+            if (selectAll)
+                Select(0, Text.Length);
+        }
+
+        protected override void OnValueChanged(EventArgs e)
+        {
+            base.OnValueChanged(e);
+            EditingControlValueChanged = true;
+            if (EditingControlDataGridView != null)
+                EditingControlDataGridView.NotifyCurrentCellDirty(true);
+        }
+    }
+}
