@@ -710,6 +710,17 @@ namespace PersonalityEditor
 
         private void dgvActionList_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
+            // Mono ends an edit in the new-row placeholder before it adds the row; the edit is taken
+            // up once the row is there.
+            if (this.dgvActionList.Rows[e.RowIndex].IsNewRow)
+            {
+                BeginInvoke((MethodInvoker)delegate
+                {
+                    if (e.RowIndex < this.dgvActionList.Rows.Count && !this.dgvActionList.Rows[e.RowIndex].IsNewRow)
+                        dgvActionList_CellEndEdit(sender, e);
+                });
+                return;
+            }
             if ((this.m_macCur != null))
             {
                 DataGridViewRow row = this.dgvActionList.Rows[e.RowIndex];

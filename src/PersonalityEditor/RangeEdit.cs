@@ -47,7 +47,11 @@ namespace PersonalityEditor
             dgvActionList.Rows[0].Cells[0].ReadOnly = true;
             dgvActionList.Rows[0].Cells[1].ReadOnly = false;
             dgvActionList.Rows[0].Cells[2].ReadOnly = true;
-
+            // Rows lock and open their own display and formula cells; under Mono a read-only
+            // column keeps all of its cells locked.
+            dgvActionList.Rows[0].Cells[3].ReadOnly = true;
+            colDisplay.ReadOnly = false;
+            colFormula.ReadOnly = false;
         }
 
         // 重载Dispose方法用来释放所有组件。
@@ -79,6 +83,17 @@ namespace PersonalityEditor
         // 当列文本更改时，处理相应信息
         private void dgvActionList_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
+            // Mono ends an edit in the new-row placeholder before it adds the row; the edit is taken
+            // up once the row is there.
+            if (dgvActionList.Rows[e.RowIndex].IsNewRow)
+            {
+                BeginInvoke((MethodInvoker)delegate
+                {
+                    if (e.RowIndex < dgvActionList.Rows.Count && !dgvActionList.Rows[e.RowIndex].IsNewRow)
+                        dgvActionList_CellEndEdit(sender, e);
+                });
+                return;
+            }
             int i;
             if (e.ColumnIndex == 2)                    // 选定了显示文本框
             {
@@ -188,6 +203,36 @@ namespace PersonalityEditor
             dgvActionList.Rows[e.RowIndex].Cells[1].ReadOnly = false;
             dgvActionList.Rows[e.RowIndex].Cells[2].ReadOnly = true;
             dgvActionList.Rows[e.RowIndex].Cells[3].ReadOnly = true;
+        }
+
+        // Under Mono the new-row placeholder is made anew when the window is first shown; it takes
+        // up the chain again here: the next low, or no high at all once a 255 has closed it.
+        private void fnSetNewRow()
+        {
+            int iRow = dgvActionList.NewRowIndex;
+            if (iRow < 0 || dgvActionList.Rows[iRow].Cells[0].Value != null || (iRow > 0 && dgvActionList.Rows[iRow - 1].Cells[1].Value == null))
+            {
+                return;
+            }
+            bool bClosed = false;
+            for (int i = 0; i < iRow; i++)
+            {
+                bClosed |= "255".Equals(Convert.ToString(dgvActionList.Rows[i].Cells[1].Value));
+            }
+            dgvActionList.Rows[iRow].Cells[0].ReadOnly = true;
+            dgvActionList.Rows[iRow].Cells[1].ReadOnly = bClosed;
+            dgvActionList.Rows[iRow].Cells[2].ReadOnly = true;
+            dgvActionList.Rows[iRow].Cells[3].ReadOnly = true;
+            if (!bClosed)
+            {
+                dgvActionList.Rows[iRow].Cells[0].Value = (iRow == 0) ? 0 : Byte.Parse(dgvActionList.Rows[iRow - 1].Cells[1].Value.ToString()) + 1;
+            }
+        }
+
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            fnSetNewRow();
         }
 
         // 以ArrayList数据来刷新显示

@@ -489,6 +489,17 @@ namespace Personality_Builder_X64
 
         private void dgvActionList_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
+            // Mono ends an edit in the new-row placeholder before it adds the row; the edit is taken
+            // up once the row is there.
+            if (dgvActionList.Rows[e.RowIndex].IsNewRow)
+            {
+                BeginInvoke((MethodInvoker)delegate
+                {
+                    if (e.RowIndex < dgvActionList.Rows.Count && !dgvActionList.Rows[e.RowIndex].IsNewRow)
+                        dgvActionList_CellEndEdit(sender, e);
+                });
+                return;
+            }
             // Number column: entering a number opens the rest of the row and resets the name cell
             // to empty. It puts 0 only in channel cells that were still locked, so existing values
             // stay.

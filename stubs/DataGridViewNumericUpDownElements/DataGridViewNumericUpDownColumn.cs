@@ -43,8 +43,8 @@ namespace DataGridViewNumericUpDownElements
 
         public override Type ValueType { get { return typeof(int); } }
 
-        // Mono reads the new-row placeholder as empty until its edit has ended, after CellEndEdit.
-        // The cell keeps what was put in it there, so the editors' handlers read it back.
+        // Mono drops a value that code puts in the new-row placeholder, where the editors keep the
+        // next row's starting number; the cell holds it itself.
         private object m_newRowValue;
 
         public override object Clone()

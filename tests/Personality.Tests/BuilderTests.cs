@@ -212,6 +212,14 @@ namespace Personality.Tests
                 Ui.OnModal(dialog => Ui.ChooseFile(dialog, path, "Save"));
                 Ui.Click(form, "btnSaveAs");
                 Assert.Equal(path, form.Text);
+                string[] lines = File.ReadAllLines(path);
+                Assert.Contains("TYPE 1   6   M", lines);
+                Assert.Contains("MAXDMX=506", lines);
+                Assert.Contains("3    1   s   2     100   1N   F   1   \"TILT\"           0    0    0    ", lines);
+                Assert.Contains("0    0   L   3     100   1N   F   1   \"\"               0    0    0    ", lines);
+                Assert.Contains("\"data\"     0     C8", lines);
+                Assert.Contains("PFTABLE \"Colors\"      -1     5", lines);
+                Assert.Contains("\"Red\"   1    FF", lines);
                 string[] names = (string[])Ui.Get<string[]>(form, "m_arsAName").Clone();
 
                 Ui.OnModal(box => Ui.Press(box, "No"));

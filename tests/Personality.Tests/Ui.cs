@@ -106,6 +106,7 @@ namespace Personality.Tests
                 editor.Text = value.ToString();
             grid.NotifyCurrentCellDirty(true);
             grid.EndEdit();
+            Application.DoEvents();
         }
 
         public static string TempFile(string text)
