@@ -137,9 +137,9 @@ namespace Personality.Tests
                 Ui.Get<ListBox>(form, "lbType").SelectedIndex = 15;
                 Ui.Get<NumericUpDown>(form, "nudADMX").Value = 4;
                 string asked = null;
-                Ui.OnModal(box => { asked = box.GetType().Name; Ui.Press(box, "Cancel"); });
+                Ui.OnModal(box => { asked = Ui.Get<string>(box, "msgbox_text"); Ui.Press(box, "Cancel"); });
                 Ui.Click(form, "btnNew");
-                Assert.Equal("MessageBoxForm", asked);
+                Assert.Equal("Save the current personality?", asked);
                 Assert.Equal(4, Ui.Get<byte[]>(form, "m_arbyADMX")[2]);
                 Ui.OnModal(box => Ui.Press(box, "No"));
                 Ui.Click(form, "btnNew");
@@ -175,7 +175,7 @@ namespace Personality.Tests
         }
 
         [Fact]
-        public void FixtureBuiltInTheWindowSurvivesSaveAsAndLoad()
+        public void FixtureBuiltInTheWindowSurvivesSaveAsLoadAndSave()
         {
             string path = Path.Combine(Path.GetTempPath(), "Spot.R20");
             File.Delete(path);
@@ -253,6 +253,10 @@ namespace Personality.Tests
                 Assert.Equal(new object[] { (byte)1, (byte)2 }, table.m_arPal.ToArray());
                 Assert.Equal(new object[] { "Red", "Off" }, table.m_arName.ToArray());
                 Assert.Equal(new object[] { (byte)255, (byte)0 }, table.m_arVal.ToArray());
+
+                Ui.Get<TextBox>(form, "tbShortName").Text = "Spot2";
+                Ui.Click(form, "btnSave");
+                Assert.Contains("DEVICE  Spot2", File.ReadAllLines(path));
             }
         }
     }
