@@ -42,13 +42,12 @@ namespace PersonalityEditor
             // every handler indexes by number.
             dgvActionList.Columns.Insert(0, cell);
             dgvActionList.Rows[0].Cells[0].Value = (byte)0;                             // 第一列的值为最小值0
-            // Until a high is entered, only the high cell accepts input; display is locked here
-            // and the formula column starts read-only in the designer.
+            // Until a high is entered, only the high cell accepts input; display and formula are
+            // locked here. Rows lock and open their own display and formula cells, so the
+            // designer's read-only columns are opened: under Mono they would keep every cell locked.
             dgvActionList.Rows[0].Cells[0].ReadOnly = true;
             dgvActionList.Rows[0].Cells[1].ReadOnly = false;
             dgvActionList.Rows[0].Cells[2].ReadOnly = true;
-            // Rows lock and open their own display and formula cells; under Mono a read-only
-            // column keeps all of its cells locked.
             dgvActionList.Rows[0].Cells[3].ReadOnly = true;
             colDisplay.ReadOnly = false;
             colFormula.ReadOnly = false;
