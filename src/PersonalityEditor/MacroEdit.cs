@@ -789,20 +789,8 @@ namespace PersonalityEditor
 
 		private void dgvActionList_CellEndEdit(object sender, System.Windows.Forms.DataGridViewCellEventArgs e)
 		{
-			// Mono ends an edit in the new-row placeholder before it adds the row, and then adds the
-			// next placeholder without RowsAdded; both are taken up once the row is there.
-			if (dgvActionList.Rows[e.RowIndex].IsNewRow)
-			{
-				BeginInvoke((MethodInvoker)delegate
-				{
-					if (e.RowIndex < dgvActionList.Rows.Count && !dgvActionList.Rows[e.RowIndex].IsNewRow)
-					{
-						dgvActionList_RowsAdded(dgvActionList, new DataGridViewRowsAddedEventArgs(dgvActionList.NewRowIndex, 1));
-						dgvActionList_CellEndEdit(sender, e);
-					}
-				});
+			if (NewRowEdit.fnDefer(dgvActionList, e, dgvActionList_RowsAdded, dgvActionList_CellEndEdit))
 				return;
-			}
 			if (m_macCur!=null)
 			{
 				if (e.ColumnIndex==0)

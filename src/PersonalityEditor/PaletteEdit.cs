@@ -710,20 +710,8 @@ namespace PersonalityEditor
 
         private void dgvActionList_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
-            // Mono ends an edit in the new-row placeholder before it adds the row, and then adds the
-            // next placeholder without RowsAdded; both are taken up once the row is there.
-            if (this.dgvActionList.Rows[e.RowIndex].IsNewRow)
-            {
-                BeginInvoke((MethodInvoker)delegate
-                {
-                    if (e.RowIndex < this.dgvActionList.Rows.Count && !this.dgvActionList.Rows[e.RowIndex].IsNewRow)
-                    {
-                        dgvActionList_RowsAdded(this.dgvActionList, new DataGridViewRowsAddedEventArgs(this.dgvActionList.NewRowIndex, 1));
-                        dgvActionList_CellEndEdit(sender, e);
-                    }
-                });
+            if (NewRowEdit.fnDefer(this.dgvActionList, e, dgvActionList_RowsAdded, dgvActionList_CellEndEdit))
                 return;
-            }
             if ((this.m_macCur != null))
             {
                 DataGridViewRow row = this.dgvActionList.Rows[e.RowIndex];
