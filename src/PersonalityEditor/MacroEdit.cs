@@ -687,6 +687,7 @@ namespace PersonalityEditor
 				max = (decimal)iDMX;
 				dgvColumns.Maximum = max;
 				dgvColumns.ReadOnly=true;
+				dgvActionList.CurrentCell=null;		// Mono leaves the placeholder out of a new column while the current cell is in it
 				dgvActionList.Columns.Add(dgvColumns);		// 添加一个同名列标题
 				dgvActionList.Columns[0].ReadOnly=false;
 

@@ -618,6 +618,8 @@ namespace PersonalityEditor
                 dataGridViewNumericUpDownColumn.HeaderText = b2 + ":" + text;
                 dataGridViewNumericUpDownColumn.Maximum = num;
                 dataGridViewNumericUpDownColumn.ReadOnly = true;
+                // Mono leaves the placeholder out of a new column while the current cell is in it
+                this.dgvActionList.CurrentCell = null;
                 this.dgvActionList.Columns.Add(dataGridViewNumericUpDownColumn);
                 this.dgvActionList.Columns[0].ReadOnly = false;
                 this.dgvActionList.Columns[1].ReadOnly = false;

@@ -287,6 +287,9 @@ namespace Personality_Builder_X64
                 newCell.Maximum = 255;
                 newCell.ReadOnly = true;
 
+                // Mono leaves the placeholder out of a new column while the current cell is in it,
+                // as it is after a typed row, so the current cell is let go first.
+                dgvActionList.CurrentCell = null;
                 dgvActionList.Columns.Add(newCell);
                 // As when a table with channels is selected, the number and name columns open
                 // (a locked column keeps its cells locked under Mono).

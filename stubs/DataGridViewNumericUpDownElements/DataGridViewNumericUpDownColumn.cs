@@ -91,9 +91,16 @@ namespace DataGridViewNumericUpDownElements
         public Cursor EditingPanelCursor { get { return Cursors.Default; } }
         public bool RepositionEditingControlOnValueChange { get { return false; } }
 
+        // Mono's NumericUpDown may not have taken typed text into Value yet, so a text that differs
+        // is read first (rewriting an unchanged text would lose the selection that typing replaces).
         public object EditingControlFormattedValue
         {
-            get { return ((int)Value).ToString(); }
+            get
+            {
+                if (Text != ((int)Value).ToString())
+                    ValidateEditText();
+                return ((int)Value).ToString();
+            }
             set { Value = decimal.Parse(value.ToString()); }
         }
 
@@ -117,6 +124,18 @@ namespace DataGridViewNumericUpDownElements
         {
             if (selectAll)
                 Select(0, Text.Length);
+        }
+
+        public override void UpButton()
+        {
+            ValidateEditText();
+            base.UpButton();
+        }
+
+        public override void DownButton()
+        {
+            ValidateEditText();
+            base.DownButton();
         }
 
         protected override void OnValueChanged(EventArgs e)

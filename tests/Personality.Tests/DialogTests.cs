@@ -60,6 +60,10 @@ namespace Personality.Tests
                 grid.CurrentCell = grid.Rows[1].Cells[0];
                 Ui.Click(dialog, "btnDelAction");
                 Assert.Equal(new object[] { (byte)0, (byte)128, (byte)0, (byte)0 }, macro.m_arPro.ToArray());
+                Ui.Edit(grid, 2, 0, "数据");
+                free.SelectedIndex = 0;
+                Ui.Click(dialog, "btnAddDMXNO");
+                Assert.Equal(new object[] { (byte)0, (byte)128, (byte)0, (byte)0, (byte)0, (byte)0, (byte)0, (byte)0, (byte)0 }, macro.m_arPro.ToArray());
 
                 Ui.Click(dialog, "btnDelete");
                 Assert.Empty(dialog.m_armacList);
@@ -105,6 +109,10 @@ namespace Personality.Tests
                 Ui.Click(dialog, "btnDelAction");
                 Assert.Equal(new object[] { (byte)2 }, table.m_arPal.ToArray());
                 Assert.Equal(new object[] { (byte)0 }, table.m_arVal.ToArray());
+                Ui.Edit(grid, 1, 0, 5);
+                free.SelectedIndex = 0;
+                Ui.Click(dialog, "btnAddDMXNO");
+                Assert.Equal(new object[] { (byte)0, (byte)0, (byte)0, (byte)0 }, table.m_arVal.ToArray());
 
                 Ui.Get<ListBox>(dialog, "lbPalette").SelectedIndex = 0;
                 Assert.Equal("未找到 : 9", grid.Columns[2].HeaderText);

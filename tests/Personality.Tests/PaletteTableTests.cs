@@ -1,4 +1,5 @@
 using Personality_Builder_X64;
+using System;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
@@ -17,8 +18,11 @@ namespace Personality.Tests
             return table;
         }
 
-        [Fact]
-        public void ChannelsRowsAndTablesAreEditedAndNotFoundChannelsDropped()
+        /// <summary>
+        /// Starts the builder with 1:DIMMER and 2:Iris patched, opens its palette dialog with these
+        /// tables and runs act in it.
+        /// </summary>
+        static void InPaletteDialog(Action<PalForm, DataGridView, ListBox> act, params CFPalette[] tables)
         {
             using (PeEditor form = Ui.StartBuilder())
             {
@@ -27,13 +31,23 @@ namespace Personality.Tests
                 Ui.Click(form, "lAtri2");
                 Ui.Get<NumericUpDown>(form, "nudADMX").Value = 2;
                 PalForm dialog = Ui.Get<PalForm>(form, "m_fmPalette");
-                dialog.fnAddPTable(Table("Gobos", 0, new byte[] { 2, 9 }, new byte[] { 10, 90 }));
-                dialog.fnAddPTable(Table("Colors", 1, new byte[] { 1 }, new byte[] { 5 }));
+                foreach (CFPalette table in tables)
+                    dialog.fnAddPTable(table);
                 Ui.OnModal(palette =>
                 {
+                    act(dialog, dialog.dgvActionList, Ui.Get<ListBox>(dialog, "lbDMXNO"));
+                    palette.Close();
+                });
+                Ui.Click(form, "btnPal1");
+            }
+        }
+
+        [Fact]
+        public void ChannelsRowsAndTablesAreEditedAndNotFoundChannelsDropped()
+        {
+            InPaletteDialog((dialog, grid, free) =>
+                {
                     dialog.lbPalette.SelectedIndex = 0;
-                    DataGridView grid = dialog.dgvActionList;
-                    ListBox free = Ui.Get<ListBox>(dialog, "lbDMXNO");
                     Assert.Equal("2:Iris", grid.Columns[2].HeaderText);
                     Assert.Equal("Not Found : 9", grid.Columns[3].HeaderText);
                     Assert.Equal(Color.Red, grid.Columns[3].DefaultCellStyle.BackColor);
@@ -66,10 +80,54 @@ namespace Personality.Tests
                     CFPalette left = (CFPalette)Assert.Single(dialog.m_arpalList);
                     Assert.Equal("Colors", left.m_sName);
                     Assert.Equal(0, left.m_iIndex);
-                    palette.Close();
+                },
+                Table("Gobos", 0, new byte[] { 2, 9 }, new byte[] { 10, 90 }),
+                Table("Colors", 1, new byte[] { 1 }, new byte[] { 5 }));
+        }
+
+        [Fact]
+        public void NumbersTypedIntoCellsAreWhatTheTableHolds()
+        {
+            InPaletteDialog((dialog, grid, free) =>
+                {
+                    dialog.btnNew.PerformClick();
+                    free.SelectedIndex = 1;
+                    Ui.Click(dialog, "btnAddDMXNO");
+                    Ui.Edit(grid, 0, 0, 3);
+                    Assert.Equal(new object[] { (byte)3 }, dialog.m_macCur.m_arPal.ToArray());
+                    Ui.Edit(grid, 0, 0, 5);
+                    Assert.Equal(new object[] { (byte)5 }, dialog.m_macCur.m_arPal.ToArray());
+
+                    // 7 typed, then the Up key three times.
+                    grid.CurrentCell = grid.Rows[0].Cells[2];
+                    grid.BeginEdit(true);
+                    NumericUpDown editor = (NumericUpDown)grid.EditingControl;
+                    editor.Text = "7";
+                    for (int i = 0; i < 3; i++)
+                        editor.UpButton();
+                    grid.EndEdit();
+                    Assert.Equal(new object[] { (byte)10 }, dialog.m_macCur.m_arVal.ToArray());
                 });
-                Ui.Click(form, "btnPal1");
-            }
+        }
+
+        [Fact]
+        public void AChannelAddedAfterATypedRowGetsACellInEveryRow()
+        {
+            InPaletteDialog((dialog, grid, free) =>
+                {
+                    dialog.btnNew.PerformClick();
+                    free.SelectedIndex = 1;
+                    Ui.Click(dialog, "btnAddDMXNO");
+                    Ui.Edit(grid, 0, 0, 1);
+                    free.SelectedIndex = 0;
+                    Ui.Click(dialog, "btnAddDMXNO");
+                    Assert.Equal("1:DIMMER", grid.Columns[3].HeaderText);
+                    Assert.Equal("0", grid.Rows[0].Cells[3].Value.ToString());
+                    Assert.False(grid.Rows[0].Cells[3].ReadOnly);
+                    Assert.Null(grid.Rows[1].Cells[3].Value);
+                    Assert.True(grid.Rows[1].Cells[3].ReadOnly);
+                    Assert.Equal(new object[] { (byte)0, (byte)0 }, dialog.m_macCur.m_arVal.ToArray());
+                });
         }
     }
 }

@@ -98,9 +98,7 @@ namespace Personality.Tests
             grid.CurrentCell = grid.Rows[row].Cells[column];
             Assert.True(grid.BeginEdit(true), "cell " + row + "," + column + " is locked");
             Control editor = grid.EditingControl;
-            if (editor is NumericUpDown)
-                ((NumericUpDown)editor).Value = Convert.ToDecimal(value);
-            else if (editor is ComboBox)
+            if (editor is ComboBox)
                 ((ComboBox)editor).SelectedItem = value;
             else
                 editor.Text = value.ToString();
