@@ -4,6 +4,7 @@
  * are edited with a NumericUpDown from 0 to Maximum.
  */
 using System;
+using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace DataGridViewNumericUpDownElements
@@ -80,6 +81,22 @@ namespace DataGridViewNumericUpDownElements
             editor.EditingControlDataGridView = DataGridView;
             editor.EditingControlRowIndex = rowIndex;
             editor.EditingControlValueChanged = false;
+            DataGridView.MouseDown -= CancelUntouchedNewRowEdit;
+            DataGridView.MouseDown += CancelUntouchedNewRowEdit;
+            DataGridView.CellValidating -= CancelUntouchedNewRowEdit;
+            DataGridView.CellValidating += CancelUntouchedNewRowEdit;
+        }
+
+        // Mono's grid turns the new-row placeholder into a row whenever an edit in it ends, typed
+        // into or not. An edit there that changed nothing is cancelled instead: before a click on
+        // the grid, which then goes where it was aimed, and before any other end of the edit,
+        // which then stops there.
+        private static void CancelUntouchedNewRowEdit(object sender, EventArgs e)
+        {
+            DataGridView grid = (DataGridView)sender;
+            DataGridViewNumericUpDownEditingControl editor = grid.EditingControl as DataGridViewNumericUpDownEditingControl;
+            if (editor != null && grid.IsCurrentCellInEditMode && !editor.EditingControlValueChanged && grid.CurrentCell.OwningRow.IsNewRow && grid.CancelEdit() && e is CancelEventArgs)
+                ((CancelEventArgs)e).Cancel = true;
         }
     }
 
@@ -136,6 +153,12 @@ namespace DataGridViewNumericUpDownElements
         {
             ValidateEditText();
             base.DownButton();
+        }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            EditingControlValueChanged = true;
         }
 
         protected override void OnValueChanged(EventArgs e)

@@ -93,6 +93,11 @@ namespace Personality.Tests
                 Ui.Edit(grid, 0, 2, 200);
                 Ui.Edit(grid, 1, 0, 2);
                 Ui.Edit(grid, 1, 3, 7);
+                // Moving away from an untouched edit in the placeholder's number cell adds no row.
+                grid.CurrentCell = grid.Rows[2].Cells[0];
+                grid.BeginEdit(true);
+                grid.CurrentCell = grid.Rows[0].Cells[1];
+                Assert.Equal(3, grid.Rows.Count);
                 Assert.Equal(new object[] { (byte)2, (byte)1 }, table.m_arDMX.ToArray());
                 Assert.Equal(new object[] { (byte)1, (byte)2 }, table.m_arPal.ToArray());
                 Assert.Equal(new object[] { "Red_", "" }, table.m_arName.ToArray());

@@ -95,8 +95,22 @@ namespace Personality.Tests
                     Ui.Click(dialog, "btnAddDMXNO");
                     Ui.Edit(grid, 0, 0, 3);
                     Assert.Equal(new object[] { (byte)3 }, dialog.m_macCur.m_arPal.ToArray());
+
+                    // An edit begun in the placeholder's number cell and ended by a click adds a
+                    // row only once something is typed, and the click lands where it is aimed.
+                    grid.CurrentCell = grid.Rows[1].Cells[0];
+                    grid.BeginEdit(true);
+                    Ui.ClickCell(grid, 0, 1);
+                    Assert.Equal(2, grid.Rows.Count);
+                    Assert.Same(grid.Rows[0].Cells[1], grid.CurrentCell);
+                    grid.CurrentCell = grid.Rows[1].Cells[0];
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = "4";
+                    Ui.ClickCell(grid, 0, 1);
+                    Assert.Equal(new object[] { (byte)3, (byte)4 }, dialog.m_macCur.m_arPal.ToArray());
+
                     Ui.Edit(grid, 0, 0, 5);
-                    Assert.Equal(new object[] { (byte)5 }, dialog.m_macCur.m_arPal.ToArray());
+                    Assert.Equal(new object[] { (byte)5, (byte)4 }, dialog.m_macCur.m_arPal.ToArray());
 
                     // 7 typed, then the Up key three times.
                     grid.CurrentCell = grid.Rows[0].Cells[2];
@@ -106,7 +120,7 @@ namespace Personality.Tests
                     for (int i = 0; i < 3; i++)
                         editor.UpButton();
                     grid.EndEdit();
-                    Assert.Equal(new object[] { (byte)10 }, dialog.m_macCur.m_arVal.ToArray());
+                    Assert.Equal(new object[] { (byte)10, (byte)0 }, dialog.m_macCur.m_arVal.ToArray());
                 });
         }
 

@@ -1,5 +1,6 @@
 using Personality_Builder_X64;
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -104,6 +105,15 @@ namespace Personality.Tests
                 editor.Text = value.ToString();
             grid.NotifyCurrentCellDirty(true);
             grid.EndEdit();
+            Application.DoEvents();
+        }
+
+        /// <summary>Presses the mouse on a grid cell.</summary>
+        public static void ClickCell(DataGridView grid, int row, int column)
+        {
+            Rectangle cell = grid.GetCellDisplayRectangle(column, row, false);
+            MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0);
+            typeof(DataGridView).GetMethod("OnMouseDown", All).Invoke(grid, new object[] { press });
             Application.DoEvents();
         }
 
