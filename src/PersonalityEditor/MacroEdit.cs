@@ -923,8 +923,9 @@ namespace PersonalityEditor
 					byDMXOld=(byte)m_macCur.m_arDMX[iIndex-1];		// 实际DMX通道
 														// 将未使用的DMX通道重新放入 可选项目表中
 					if (dgvActionList.Columns[iIndex].HeaderText.Substring(0,1).Equals("未"))
-					{	// 无效的DMX号 恢复默认背景颜色
+					{	// 无效的DMX号 恢复默认背景颜色和文字颜色
 						dgvActionList.Columns[iIndex].DefaultCellStyle.BackColor = dgvActionList.DefaultCellStyle.BackColor;
+						dgvActionList.Columns[iIndex].DefaultCellStyle.ForeColor = dgvActionList.DefaultCellStyle.ForeColor;
 					}
 					else
 					{

@@ -685,6 +685,8 @@ namespace PersonalityEditor
                     if ((this.m_macCur.m_arDMX.Count == 0))
                     {
                         this.dgvActionList.Rows.Clear();
+                        this.m_macCur.m_arPal.Clear();
+                        this.m_macCur.m_arName.Clear();
                         this.dgvActionList.Rows[0].Cells[0].ReadOnly = true;
                         this.dgvActionList.Rows[0].Cells[1].ReadOnly = true;
                     }
@@ -812,6 +814,7 @@ namespace PersonalityEditor
                     if ((this.dgvActionList.Columns[columnIndex].HeaderText.Substring(0, 1).Equals("未")))
                     {
                         this.dgvActionList.Columns[columnIndex].DefaultCellStyle.BackColor = this.dgvActionList.DefaultCellStyle.BackColor;
+                        this.dgvActionList.Columns[columnIndex].DefaultCellStyle.ForeColor = this.dgvActionList.DefaultCellStyle.ForeColor;
                     }
                     else
                     {

@@ -128,13 +128,23 @@ namespace PersonalityEditor
                         // placeholder supplies. The value is stored as an int, but every reader
                         // parses it through ToString.
                         dgvActionList.Rows[e.RowIndex + 1].Cells[0].Value = bHigh + 1;      // 上一行的高值用于当前行的下拉框的显示修改当前行的最小值。
+                        // A next row whose high is now below its low is raised to it in turn,
+                        // which moves the lows after it as well.
+                        if (dgvActionList.Rows[e.RowIndex + 1].Cells[1].Value != null && Byte.Parse(dgvActionList.Rows[e.RowIndex + 1].Cells[1].Value.ToString()) <= bHigh)
+                        {
+                            dgvActionList_CellEndEdit(sender, new DataGridViewCellEventArgs(1, e.RowIndex + 1));
+                        }
                         // 修改后续行
                         for (i = e.RowIndex + 1; i < dgvActionList.Rows.Count; i++)
                         {
                             // Rows locked by an earlier 255 are unlocked one by one, and editable
                             // rows are passed over. A locked row with no high keeps display and
-                            // formula locked. The scan stops at the first locked row whose high is
-                            // 255.
+                            // formula locked. The scan stops at the first row whose high is 255,
+                            // locked or not, so the rows that this 255 locks stay locked.
+                            if (dgvActionList.Rows[i].Cells[1].ReadOnly == false && "255".Equals(Convert.ToString(dgvActionList.Rows[i].Cells[1].Value)))
+                            {
+                                break;
+                            }
                             if (dgvActionList.Rows[i].Cells[1].ReadOnly == true)                // 原本为只读的单元格
                             {
                                 dgvActionList.Rows[i].Cells[1].ReadOnly = false;                // 将该单元格设为可写

@@ -77,6 +77,9 @@ namespace Personality.Tests
             {
                 CFPalette loaded = new CFPalette { m_sName = "Gobos", m_iIndex = 0 };
                 loaded.m_arDMX.AddRange(new byte[] { 9 });
+                loaded.m_arPal.Add((byte)4);
+                loaded.m_arName.Add("Spot");
+                loaded.m_arVal.Add((byte)7);
                 dialog.fnAddPTable(loaded);
                 Ui.Click(dialog, "btnNew");
                 CFPalette table = (CFPalette)dialog.m_arpalList[1];
@@ -124,6 +127,14 @@ namespace Personality.Tests
                 grid.CurrentCell = grid.Rows[0].Cells[2];
                 Ui.Click(dialog, "btnRemoveDMXNO");
                 Assert.Equal(3, free.Items.Count);
+                // The table's rows went with its last channel, so picking it again after a
+                // channel is back shows none.
+                free.SelectedIndex = 0;
+                Ui.Click(dialog, "btnAddDMXNO");
+                Ui.Get<ListBox>(dialog, "lbPalette").SelectedIndex = 1;
+                Ui.Get<ListBox>(dialog, "lbPalette").SelectedIndex = 0;
+                Assert.Empty(loaded.m_arPal);
+                Assert.Equal(1, grid.Rows.Count);
                 Ui.Click(dialog, "btnDelete");
                 Assert.Same(table, Assert.Single(dialog.m_arpalList));
                 Assert.Equal(0, table.m_iIndex);
@@ -156,6 +167,14 @@ namespace Personality.Tests
                 dialog.fnSaveRange(ranges);
                 Assert.Empty(ranges);
                 Assert.Equal("0", grid.Rows[0].Cells[0].Value.ToString());
+
+                // A high raised past the next row's high carries that row and the lows after it.
+                Ui.Edit(grid, 0, 1, 99);
+                Ui.Edit(grid, 1, 1, 200);
+                Ui.Edit(grid, 0, 1, 220);
+                dialog.fnSaveRange(ranges);
+                Assert.Equal(new[] { "0-220 ", "221-221 " }, Show(ranges));
+                Assert.Equal("222", grid.Rows[2].Cells[0].Value.ToString());
             }
         }
 
@@ -177,6 +196,8 @@ namespace Personality.Tests
                 Assert.True(grid.Rows[3].Cells[1].ReadOnly);
                 Assert.Null(grid.Rows[3].Cells[0].Value);
                 Ui.Edit(grid, 0, 1, 50);
+                Assert.True(grid.Rows[2].Cells[1].ReadOnly);
+                Assert.True(grid.Rows[3].Cells[1].ReadOnly);
                 dialog.fnSaveRange(ranges);
                 Assert.Equal(new[] { "0-50 Open", "51-255 Strobe", "10-20 Left" }, Show(ranges));
             }
