@@ -384,11 +384,14 @@ namespace Personality_Builder_X64
                     // matches the new channel count.
                     m_macCur.m_arVal.Clear();
 
-                    // With no channels left all rows go. Rows[0] is then the placeholder, whose
-                    // number and name cells are locked as in fnSetDataGridViewCellEnable.
+                    // With no channels left all rows go, with their numbers and names. Rows[0] is
+                    // then the placeholder, whose number and name cells are locked as in
+                    // fnSetDataGridViewCellEnable.
                     if (m_macCur.m_arDMX.Count == 0)
                     {
                         dgvActionList.Rows.Clear();
+                        m_macCur.m_arPal.Clear();
+                        m_macCur.m_arName.Clear();
                         dgvActionList.Rows[0].Cells[0].ReadOnly = true;
                         dgvActionList.Rows[0].Cells[1].ReadOnly = true;
                         return;
@@ -429,12 +432,13 @@ namespace Personality_Builder_X64
                     {
                         byOldVal = (byte)m_macCur.m_arDMX[indexColumn - 2];
 
-                        // A Not Found column loses its red background and its old channel is
-                        // dropped. Any other old channel is appended to the list, which leaves the
-                        // selected index unchanged for the read below.
+                        // A Not Found column loses its red background and white text, and its old
+                        // channel is dropped. Any other old channel is appended to the list, which
+                        // leaves the selected index unchanged for the read below.
                         if (dgvActionList.Columns[indexColumn].HeaderText.StartsWith("Not Found"))
                         {
                             dgvActionList.Columns[indexColumn].DefaultCellStyle.BackColor = dgvActionList.DefaultCellStyle.BackColor;
+                            dgvActionList.Columns[indexColumn].DefaultCellStyle.ForeColor = dgvActionList.DefaultCellStyle.ForeColor;
                         }
                         else
                         {

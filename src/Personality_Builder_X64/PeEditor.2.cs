@@ -39,10 +39,11 @@ namespace Personality_Builder_X64
             m_perSel.m_arrayPFTABLE = new ArrayList();
             m_perSel.m_arrayRANGE = new ArrayList();
 
+            StreamReader sr = null;
             try
             {
                 // Encoding.Default reads the file in the system ANSI code page, not UTF-8.
-                StreamReader sr = new StreamReader(fileName, Encoding.Default);
+                sr = new StreamReader(fileName, Encoding.Default);
 
                 while ((sline = sr.ReadLine()) != null)
                 {
@@ -1079,6 +1080,11 @@ namespace Personality_Builder_X64
             }
             catch (Exception)
             {
+                // The reader is closed here too, so a file that ends the read is not left open.
+                if (sr != null)
+                {
+                    sr.Close();
+                }
             }
             // The same object is also kept in m_perSel.
             return m_perSel;

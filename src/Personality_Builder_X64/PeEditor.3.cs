@@ -234,9 +234,10 @@ namespace Personality_Builder_X64
             {
                 m_arsAName[5] = m_arsDefalutName[5];
             }
-            // The window title is set only by the Chinese path. The English handler leaves the
-            // title as it is, so the English title comes from PeEditor_Load.
+            // Each language handler sets its own window title.
             this.Text = "示范公司-R20灯库编辑器";
+            // The palette button reads m_Language for the dialog captions.
+            m_Language = 1;
             // OpenOrCreate opens the file for writing at position 0. The language code is written
             // at the start of any existing content and is not appended to it.
             FileStream fs = System.IO.File.Open(Application.StartupPath + "\\Setup.ini", FileMode.OpenOrCreate);
@@ -253,7 +254,7 @@ namespace Personality_Builder_X64
 
         /// <summary>
         /// The English counterpart of rbChinese_CheckedChanged. It loads English.lan, applies the
-        /// same slot defaults, and stores code 0. It does not change the window title.
+        /// same slot defaults, sets the English window title, and stores code 0.
         /// </summary>
         private void rbEnglish_CheckedChanged(object sender, EventArgs e)
         {
@@ -391,6 +392,8 @@ namespace Personality_Builder_X64
             {
                 m_arsAName[5] = m_arsDefalutName[5];
             }
+            this.Text = "Personality Editor";
+            m_Language = 0;
             // The same write sequence as the Chinese path. The flush of the writer before fs.Close
             // is what puts the code into the file.
             FileStream fs = System.IO.File.Open(Application.StartupPath + "\\Setup.ini", FileMode.OpenOrCreate);
@@ -408,6 +411,7 @@ namespace Personality_Builder_X64
         /// </summary>
         private void ReadFormText(string pFileName)
         {
+            FileStream fs = null;
             try
             {
                 // A missing file is not an error. Nothing changes, and the caller goes on with the
@@ -417,7 +421,7 @@ namespace Personality_Builder_X64
                     // Any exception thrown while opening or reading the file is caught below and
                     // shown as a message box. Captions applied before the failing line stay
                     // applied.
-                    FileStream fs = System.IO.File.Open(Application.StartupPath + "\\" + pFileName, FileMode.Open);
+                    fs = System.IO.File.Open(Application.StartupPath + "\\" + pFileName, FileMode.Open);
                     // The file is decoded with the system's default ANSI code page. The language
                     // files must be saved in that encoding for the Chinese texts to read
                     // correctly.
@@ -871,8 +875,8 @@ namespace Personality_Builder_X64
                             }
                         }
                     }
-                    // The file is closed only after the whole file has been read. The reader is
-                    // not closed separately.
+                    // The file is closed once the whole file has been read, or in the catch below
+                    // when a line fails. The reader is not closed separately.
                     fs.Close();
                 }
 
@@ -882,6 +886,10 @@ namespace Personality_Builder_X64
                 // Any read or caption-assignment error ends the loading at that line and is shown
                 // to the user. The method does not rethrow, so the language handler goes on with
                 // partly updated tables.
+                if (fs != null)
+                {
+                    fs.Close();
+                }
                 MessageBox.Show(ex.Message);
             }
         }
@@ -892,9 +900,13 @@ namespace Personality_Builder_X64
         /// </summary>
         private void PeEditor_Load(object sender, EventArgs e)
         {
-            // m_Language is set to 0 just before it is tested, so the English branch is the one
-            // that runs.
+            // m_Language is the code that the language handlers stored in Setup.ini on the last
+            // run. Without that file, or with no number in it, English is used.
             m_Language = 0;
+            if (File.Exists(Application.StartupPath + "\\Setup.ini"))
+            {
+                int.TryParse(File.ReadAllText(Application.StartupPath + "\\Setup.ini", System.Text.Encoding.Default).Trim(), out m_Language);
+            }
             if (m_Language == 0)
             {
                 this.Text = "Personality Editor";

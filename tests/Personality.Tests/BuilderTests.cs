@@ -163,6 +163,16 @@ namespace Personality.Tests
                 Assert.Equal("光圈", Ui.Get<ListBox>(form, "lbType").Items[1]);
                 Assert.Equal("光圈", Ui.Get<string[]>(form, "m_arsAName")[2]);
                 Assert.Equal("1", File.ReadAllText(Path.Combine(Application.StartupPath, "Setup.ini")).Trim());
+                string caption = null;
+                Ui.OnModal(palette => { caption = ((PalForm)palette).labPalList.Text; palette.Close(); });
+                Ui.Click(form, "btnPal1");
+                Assert.Equal("色盘列表", caption);
+                // The next start takes the stored language up again.
+                using (PeEditor again = Ui.StartBuilder())
+                {
+                    Assert.Equal("灯具名称", Ui.Get<Label>(again, "lFixName").Text);
+                    Ui.Get<RadioButton>(again, "rbEnglish").Checked = true;
+                }
                 Ui.Get<RadioButton>(form, "rbEnglish").Checked = true;
             }
         }
@@ -257,6 +267,12 @@ namespace Personality.Tests
                 Ui.Get<TextBox>(form, "tbShortName").Text = "Spot2";
                 Ui.Click(form, "btnSave");
                 Assert.Contains("DEVICE  Spot2", File.ReadAllLines(path));
+
+                // A file without macros leaves none of the last file's behind.
+                Ui.Get<OpenFileDialog>(form, "openFileDialog1").FileName = Ui.TempFile("DEVICE Bare\r\n");
+                Ui.OnModal(dialog => Ui.Press(dialog, "Open"));
+                Ui.Click(form, "btnLoad");
+                Assert.Equal(0, Ui.Get<NumericUpDown>(form, "nudMCh2").Value);
             }
         }
     }

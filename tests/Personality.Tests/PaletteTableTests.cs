@@ -76,6 +76,17 @@ namespace Personality.Tests
                     Assert.Equal(new object[] { (byte)7 }, dialog.m_macCur.m_arPal.ToArray());
                     Assert.Equal(new object[] { (byte)33 }, dialog.m_macCur.m_arVal.ToArray());
 
+                    // Removing the last channel takes the rows with it, also once a channel is
+                    // back and the table is picked again.
+                    grid.CurrentCell = grid.Rows[0].Cells[2];
+                    Ui.Click(dialog, "btnRemoveDMXNO");
+                    free.SelectedIndex = 0;
+                    Ui.Click(dialog, "btnAddDMXNO");
+                    dialog.lbPalette.SelectedIndex = 1;
+                    dialog.lbPalette.SelectedIndex = 0;
+                    Assert.Empty(dialog.m_macCur.m_arPal);
+                    Assert.Equal(1, grid.Rows.Count);
+
                     Ui.Click(dialog, "btnDelete");
                     CFPalette left = (CFPalette)Assert.Single(dialog.m_arpalList);
                     Assert.Equal("Colors", left.m_sName);
