@@ -54,63 +54,61 @@ namespace Personality_Builder_X64
                     // Device Type Command of Personality
                     // Find the ';' in the command string and return the string before the ';'
                     // Get rid of any blanks, new-line etc in front of the device command
-                    char split_char2 = ';';
-                    char[] split_chars2 = { ' ', '\x09' };
-                    string sline2 = sline;
+                    char comment_char = ';';
+                    char[] word_separators = { ' ', '\x09' };
                     // Only the part before the first ';' is a command. Everything after it is a
                     // comment, and a line that starts with ';' gives an empty command that is
                     // skipped.
-                    string[] sline_split2 = sline2.Split(split_char2);
-                    if (!string.IsNullOrEmpty(sline_split2[0]) && !sline_split2[0].Trim().Equals(""))
+                    string[] sline_split = sline.Split(comment_char);
+                    if (!string.IsNullOrEmpty(sline_split[0]) && !sline_split[0].Trim().Equals(""))
                     {
                         // Words are separated by spaces or tabs. Repeated separators give empty
                         // words, and each command loop below skips those.
-                        string[] words2 = sline_split2[0].Trim().Split(split_chars2);
-                        if (words2[0].Trim().Equals("DEVICE"))
+                        string[] words = sline_split[0].Trim().Split(word_separators);
+                        if (words[0].Trim().Equals("DEVICE"))
                         {
                             // Takes the first non-empty word after DEVICE. For example, "DEVICE
                             // X12 ; note" stores "X12".
-                            for (i = 1; i < words2.Length; i++)
+                            for (i = 1; i < words.Length; i++)
                             {
-                                if (!string.IsNullOrEmpty(words2[i]) && !words2[i].Trim().Equals(""))
+                                if (!string.IsNullOrEmpty(words[i]) && !words[i].Trim().Equals(""))
                                 {
-                                    m_perSel.m_sDEVICE = words2[i];
+                                    m_perSel.m_sDEVICE = words[i];
                                     break;
                                 }
                             }
                         }
                         // Name Command of Personality
                         // m_perSel.m_sCOMPANY and m_perSel.m_sfDEVICE determined
-                        else if (words2[0].Trim().Equals("NAME"))
+                        else if (words[0].Trim().Equals("NAME"))
                         {
-                            string sname = sline_split2[0];
+                            string sname = sline_split[0];
                             sname = sname.Trim();
                             // Drops the four letters of "NAME" so that only the quoted part is
                             // left to split.
                             sname = sname.Substring(4);
 
-                            char split_char3 = '"';
-                            string sname3 = sname.Trim();
+                            sname = sname.Trim();
                             // Splitting on '"' puts quoted text at the odd indices. For example,
                             // NAME "Maker" "Spot" splits into "", "Maker", " ", "Spot", "". The
                             // blank segment between the quotes is skipped, so the first quoted
                             // value becomes m_sCOMPANY and the second becomes m_sfDEVICE.
-                            string[] sname_split3 = sname3.Split(split_char3);
+                            string[] sname_split = sname.Split('"');
 
-                            for (i = 1; i < sname_split3.Length; i++)
+                            for (i = 1; i < sname_split.Length; i++)
                             {
-                                if (!string.IsNullOrEmpty(sname_split3[i]) && !sname_split3[i].Trim().Equals(""))
+                                if (!string.IsNullOrEmpty(sname_split[i]) && !sname_split[i].Trim().Equals(""))
                                 {
                                     // A value is assigned only while the member is still null.
                                     // Because of this, a second NAME line in the same file cannot
                                     // overwrite the values set by the first.
                                     if (m_perSel.m_sCOMPANY == null)
                                     {
-                                        m_perSel.m_sCOMPANY = sname_split3[i];
+                                        m_perSel.m_sCOMPANY = sname_split[i];
                                     }
                                     else if (m_perSel.m_sfDEVICE == null)
                                     {
-                                        m_perSel.m_sfDEVICE = sname_split3[i];
+                                        m_perSel.m_sfDEVICE = sname_split[i];
                                     }
 
                                     if (m_perSel.m_sCOMPANY != null && m_perSel.m_sfDEVICE != null)
@@ -120,30 +118,30 @@ namespace Personality_Builder_X64
                         }
                         // Type Command of Personality
                         // m_byTYPE1, m_byTYPE2, m_byTYPE3 determined
-                        else if (words2[0].Trim().Equals("TYPE"))
+                        else if (words[0].Trim().Equals("TYPE"))
                         {
                             // k counts the non-empty values taken, and the loop stops after the
                             // third. TYPE1 and TYPE2 must parse as bytes in 0..255, otherwise the
                             // exception ends the whole read.
                             k = 0;
-                            for (i = 1; i < words2.Length; i++)
+                            for (i = 1; i < words.Length; i++)
                             {
-                                if (!string.IsNullOrEmpty(words2[i]) && !words2[i].Trim().Equals(""))
+                                if (!string.IsNullOrEmpty(words[i]) && !words[i].Trim().Equals(""))
                                 {
                                     if (k == 0)
                                     {
-                                        m_perSel.m_byTYPE1 = byte.Parse(words2[i].Trim());
+                                        m_perSel.m_byTYPE1 = byte.Parse(words[i].Trim());
                                     }
                                     else if (k == 1)
                                     {
-                                        m_perSel.m_byTYPE2 = byte.Parse(words2[i].Trim());
+                                        m_perSel.m_byTYPE2 = byte.Parse(words[i].Trim());
                                     }
                                     else if (k == 2)
                                     {
                                         // The third TYPE value is stored as the character code of
                                         // its first character, not as a number. For example, "B"
                                         // is stored as 66.
-                                        m_perSel.m_byTYPE3 = (byte)(words2[i].Trim().ToCharArray())[0];
+                                        m_perSel.m_byTYPE3 = (byte)(words[i].Trim().ToCharArray())[0];
                                     }
 
                                     if (++k == 3)
@@ -153,27 +151,27 @@ namespace Personality_Builder_X64
                         }
                         // Mirror Command of Personality
                         // m_byMIRRORTy, m_wMIRRORPa, m_wMIRRORTi determined
-                        else if (words2[0].Trim().Equals("MIRROR"))
+                        else if (words[0].Trim().Equals("MIRROR"))
                         {
                             // The MIRROR values are a byte followed by two ushorts, in that order.
                             // A value that does not parse, or one out of range, ends the whole
                             // read through the catch.
                             k = 0;
-                            for (i = 1; i < words2.Length; i++)
+                            for (i = 1; i < words.Length; i++)
                             {
-                                if (!string.IsNullOrEmpty(words2[i]) && !words2[i].Trim().Equals(""))
+                                if (!string.IsNullOrEmpty(words[i]) && !words[i].Trim().Equals(""))
                                 {
                                     if (k == 0)
                                     {
-                                        m_perSel.m_byMIRRORTy = byte.Parse(words2[i].Trim());
+                                        m_perSel.m_byMIRRORTy = byte.Parse(words[i].Trim());
                                     }
                                     else if (k == 1)
                                     {
-                                        m_perSel.m_wMIRRORPa = ushort.Parse(words2[i].Trim());
+                                        m_perSel.m_wMIRRORPa = ushort.Parse(words[i].Trim());
                                     }
                                     else if (k == 2)
                                     {
-                                        m_perSel.m_wMIRRORTi = ushort.Parse(words2[i].Trim());
+                                        m_perSel.m_wMIRRORTi = ushort.Parse(words[i].Trim());
                                     }
 
                                     if (++k == 3)
@@ -183,35 +181,33 @@ namespace Personality_Builder_X64
                         }
                         // Deviceaddress Command of Personality
                         // m_arrayDEVICEADDRESS[][] are getting determined
-                        else if (words2[0].Trim().Equals("DEVICEADDRESS"))
+                        else if (words[0].Trim().Equals("DEVICEADDRESS"))
                         {
-                            String sline375;
+                            String address_line;
                             iAddress = 0;
                             // Reads address rows until a DAEND line. "DAEND " followed by more
                             // text also ends the block, so a trailing comment is allowed.
-                            while ((sline375 = sr.ReadLine()) != null)
+                            while ((address_line = sr.ReadLine()) != null)
                             {
-                                if (sline375.Trim().Equals("DAEND") || (sline375.Trim().Length > 5 && sline375.Trim().Substring(0, 6).Equals("DAEND ")))
+                                if (address_line.Trim().Equals("DAEND") || (address_line.Trim().Length > 5 && address_line.Trim().Substring(0, 6).Equals("DAEND ")))
                                 {
                                     break;
                                 }
                                 else if (iAddress < 10)
                                 {
-                                    if (string.IsNullOrEmpty(sline375) || sline375.Trim().Equals(""))
+                                    if (string.IsNullOrEmpty(address_line) || address_line.Trim().Equals(""))
                                         continue;
 
-                                    // Find the ';' in the command line375 and return the string before the ';'
-                                    char split_char376 = ';';
-                                    string sline375376 = sline375;
-                                    string[] sline_split376 = sline375376.Split(split_char376);
+                                    // Find the ';' in the command line and return the string before the ';'
+                                    string[] address_split = address_line.Split(comment_char);
                                     // Copies at most 76 characters of the part before ';', so each
                                     // row keeps its last three cells as '\0'.
                                     for (k = 0; k < 76; k++)
                                     {
-                                        if (k >= sline_split376[0].Length)
+                                        if (k >= address_split[0].Length)
                                             break;
 
-                                        m_perSel.m_arrayDEVICEADDRESS[iAddress, k] = (sline_split376[0].ToCharArray())[k];
+                                        m_perSel.m_arrayDEVICEADDRESS[iAddress, k] = (address_split[0].ToCharArray())[k];
                                     }
                                 }
                                 iAddress++;
@@ -219,113 +215,109 @@ namespace Personality_Builder_X64
                         }
                         // Text Command of Personality
                         // m_arrayTEXT is getting determined
-                        else if (words2[0].Trim().Equals("TEXT"))
+                        else if (words[0].Trim().Equals("TEXT"))
                         {
-                            String sline378;
+                            String text_line;
                             // TEXT lines are collected until END or "END ...". Blank lines are
                             // neither stored nor counted.
-                            while ((sline378 = sr.ReadLine()) != null)
+                            while ((text_line = sr.ReadLine()) != null)
                             {
-                                if (!string.IsNullOrEmpty(sline378) && !sline378.Trim().Equals(""))
+                                if (!string.IsNullOrEmpty(text_line) && !text_line.Trim().Equals(""))
                                 {
-                                    if (sline378.Trim().Equals("END") || (sline378.Trim().Length > 3 && sline378.Trim().Substring(0, 4).Equals("END ")))
+                                    if (text_line.Trim().Equals("END") || (text_line.Trim().Length > 3 && text_line.Trim().Substring(0, 4).Equals("END ")))
                                     {
                                         break;
                                     }
                                     // Find the ';' in the command string and return the string before the ';'
-                                    char split_char379 = ';';
-                                    string sline378379 = sline378;
-                                    string[] sline_split379 = sline378379.Split(split_char379);
+                                    string[] text_split = text_line.Split(comment_char);
                                     // The text before ';' is stored untrimmed, so leading spaces
                                     // in the line are kept.
-                                    m_perSel.m_arrayTEXT.Add(sline_split379[0]);
+                                    m_perSel.m_arrayTEXT.Add(text_split[0]);
                                 }
                             }
                         }
                         // MinDMX Command of Personality
                         // m_wMINDMX is getting determined
-                        else if ((words2[0].Trim().Length > 7) && (words2[0].Trim().Substring(0, 7).Equals("MINDMX=")))
+                        else if ((words[0].Trim().Length > 7) && (words[0].Trim().Substring(0, 7).Equals("MINDMX=")))
                         {
-                            string word381 = words2[0].Trim().Substring(7, words2[0].Trim().Length - 7);
-                            if (Microsoft.VisualBasic.Information.IsNumeric(word381))
+                            string value = words[0].Trim().Substring(7, words[0].Trim().Length - 7);
+                            if (Microsoft.VisualBasic.Information.IsNumeric(value))
                             {
                                 // IsNumeric also accepts forms that ushort.Parse rejects, such as
                                 // "1.5" or "-3". Those throw, and the catch then ends the read.
-                                m_perSel.m_wMINDMX = ushort.Parse(word381);
+                                m_perSel.m_wMINDMX = ushort.Parse(value);
                             }
                         }
                         // MaxDMX Command of Personality
                         // m_wMAXDMX is getting determined
-                        else if ((words2[0].Trim().Length > 7) && (words2[0].Trim().Substring(0, 7).Equals("MAXDMX=")))
+                        else if ((words[0].Trim().Length > 7) && (words[0].Trim().Substring(0, 7).Equals("MAXDMX=")))
                         {
-                            string word382 = words2[0].Trim().Substring(7, words2[0].Trim().Length - 7);
-                            if (Microsoft.VisualBasic.Information.IsNumeric(word382))
+                            string value = words[0].Trim().Substring(7, words[0].Trim().Length - 7);
+                            if (Microsoft.VisualBasic.Information.IsNumeric(value))
                             {
-                                m_perSel.m_wMAXDMX = ushort.Parse(word382);
+                                m_perSel.m_wMAXDMX = ushort.Parse(value);
                             }
                         }
                         // DivBy Command of Personality
                         // m_wDIVBY is getting determined
-                        else if ((words2[0].Trim().Length > 6) && (words2[0].Trim().Substring(0, 6).Equals("DIVBY=")))
+                        else if ((words[0].Trim().Length > 6) && (words[0].Trim().Substring(0, 6).Equals("DIVBY=")))
                         {
-                            string word383 = words2[0].Trim().Substring(6, words2[0].Trim().Length - 6);
-                            if (Microsoft.VisualBasic.Information.IsNumeric(word383))
+                            string value = words[0].Trim().Substring(6, words[0].Trim().Length - 6);
+                            if (Microsoft.VisualBasic.Information.IsNumeric(value))
                             {
-                                m_perSel.m_wDIVBY = ushort.Parse(word383);
+                                m_perSel.m_wDIVBY = ushort.Parse(value);
                             }
                         }
                         // DMX Command of Personality
                         // m_arrayDMX is getting determined
-                        else if (words2[0].Trim().Equals("DMX"))
+                        else if (words[0].Trim().Equals("DMX"))
                         {
-                            String sline385;
+                            String dmx_line;
                             // Each DMX line is one channel entry, and the block ends at END. The
                             // twelve fields are read in a fixed order using s as the field index.
                             // The first field that fails its check ends that line, and the entry
                             // is then dropped without any message.
-                            while ((sline385 = sr.ReadLine()) != null)
+                            while ((dmx_line = sr.ReadLine()) != null)
                             {
-                                if (!string.IsNullOrEmpty(sline385) && !sline385.Trim().Equals(""))
+                                if (!string.IsNullOrEmpty(dmx_line) && !dmx_line.Trim().Equals(""))
                                 {
-                                    if (sline385.Trim().Equals("END") || (sline385.Trim().Length > 3 && sline385.Trim().Substring(0, 4).Equals("END ")))
+                                    if (dmx_line.Trim().Equals("END") || (dmx_line.Trim().Length > 3 && dmx_line.Trim().Substring(0, 4).Equals("END ")))
                                     {
                                         break;
                                     }
                                     // Find the ';' in the command string and return the string before the ';'
-                                    char split_char385 = ';';
-                                    string sline385385 = sline385.Trim();
-                                    string[] sline_split385 = sline385385.Split(split_char385);
-                                    if (!string.IsNullOrEmpty(sline_split385[0]) && !sline_split385[0].Equals(""))
+                                    string[] dmx_split = dmx_line.Trim().Split(comment_char);
+                                    if (!string.IsNullOrEmpty(dmx_split[0]) && !dmx_split[0].Equals(""))
                                     {
-                                        string[] words385 = sline_split385[0].Trim().Split(split_chars2);
-                                        CDMXInfo ct386 = new CDMXInfo();
+                                        string[] dmx_words = dmx_split[0].Trim().Split(word_separators);
+                                        CDMXInfo dmx_info = new CDMXInfo();
                                         // pre sums the lengths of the words consumed so far. It
                                         // does not count the separators between them, and field 8
                                         // uses it to find where the quoted text starts.
                                         s = 0;
                                         pre = 0;
-                                        for (i = 0; i < words385.Length; i++)
+                                        for (i = 0; i < dmx_words.Length; i++)
                                         {
-                                            if (!string.IsNullOrEmpty(words385[i]) && !words385[i].Trim().Equals(""))
+                                            if (!string.IsNullOrEmpty(dmx_words[i]) && !dmx_words[i].Trim().Equals(""))
                                             {
                                                 if (s == 0)
                                                 {
                                                     // Field 0 must be a whole number from 0 to 24.
-                                                    if (!(Microsoft.VisualBasic.Information.IsNumeric(words385[i])) || (int.Parse(words385[i]) < 0) || (int.Parse(words385[i]) > 24))
+                                                    if (!(Microsoft.VisualBasic.Information.IsNumeric(dmx_words[i])) || (int.Parse(dmx_words[i]) < 0) || (int.Parse(dmx_words[i]) > 24))
                                                     {
                                                         break;
                                                     }
-                                                    ct386.m_iA = int.Parse(words385[i]);
+                                                    dmx_info.m_iA = int.Parse(dmx_words[i]);
                                                     s++;
                                                 }
                                                 else if (s == 1)
                                                 {
                                                     // Field 1 must be exactly "61", "0" or "1".
-                                                    if (!(words385[i].Equals("61")) && !(words385[i].Equals("0")) && !(words385[i].Equals("1")))
+                                                    if (!(dmx_words[i].Equals("61")) && !(dmx_words[i].Equals("0")) && !(dmx_words[i].Equals("1")))
                                                     {
                                                         break;
                                                     }
-                                                    ct386.m_iB = int.Parse(words385[i]);
+                                                    dmx_info.m_iB = int.Parse(dmx_words[i]);
                                                     s++;
                                                 }
                                                 else if (s == 2)
@@ -333,31 +325,31 @@ namespace Personality_Builder_X64
                                                     // Field 2 must be one of L, H, I, S or s, and the
                                                     // check is case-sensitive. s and S are both accepted
                                                     // and stored as written.
-                                                    if (!(words385[i].Equals("L")) && !(words385[i].Equals("H")) && !(words385[i].Equals("I")) && !(words385[i].Equals("S")) && !(words385[i].Equals("s")))
+                                                    if (!(dmx_words[i].Equals("L")) && !(dmx_words[i].Equals("H")) && !(dmx_words[i].Equals("I")) && !(dmx_words[i].Equals("S")) && !(dmx_words[i].Equals("s")))
                                                     {
                                                         break;
                                                     }
-                                                    ct386.m_cC = char.Parse(words385[i]);
+                                                    dmx_info.m_cC = char.Parse(dmx_words[i]);
                                                     s++;
                                                 }
                                                 else if (s == 3)
                                                 {
                                                     // Field 3 must be a number of at least 1.
-                                                    if (!(Microsoft.VisualBasic.Information.IsNumeric(words385[i])) || (int.Parse(words385[i]) < 1))
+                                                    if (!(Microsoft.VisualBasic.Information.IsNumeric(dmx_words[i])) || (int.Parse(dmx_words[i]) < 1))
                                                     {
                                                         break;
                                                     }
-                                                    ct386.m_iD = int.Parse(words385[i]);
+                                                    dmx_info.m_iD = int.Parse(dmx_words[i]);
                                                     s++;
                                                 }
                                                 else if (s == 4)
                                                 {
                                                     // Field 4 must be a number from 0 to 100.
-                                                    if (!(Microsoft.VisualBasic.Information.IsNumeric(words385[i])) || (int.Parse(words385[i]) < 0) || (int.Parse(words385[i]) > 100))
+                                                    if (!(Microsoft.VisualBasic.Information.IsNumeric(dmx_words[i])) || (int.Parse(dmx_words[i]) < 0) || (int.Parse(dmx_words[i]) > 100))
                                                     {
                                                         break;
                                                     }
-                                                    ct386.m_iE = int.Parse(words385[i]);
+                                                    dmx_info.m_iE = int.Parse(dmx_words[i]);
                                                     s++;
                                                 }
                                                 else if (s == 5)
@@ -365,12 +357,12 @@ namespace Personality_Builder_X64
                                                     // Field 5 is a digit 1 to 4 followed by N or I. It
                                                     // is split in two: for example, "3I" gives m_iF1 = 3
                                                     // and m_cF2 = 'I'.
-                                                    if (!(words385[i].Equals("1N")) && !(words385[i].Equals("2N")) && !(words385[i].Equals("3N")) && !(words385[i].Equals("4N")) && !(words385[i].Equals("1I")) && !(words385[i].Equals("2I")) && !(words385[i].Equals("3I")) && !(words385[i].Equals("4I")))
+                                                    if (!(dmx_words[i].Equals("1N")) && !(dmx_words[i].Equals("2N")) && !(dmx_words[i].Equals("3N")) && !(dmx_words[i].Equals("4N")) && !(dmx_words[i].Equals("1I")) && !(dmx_words[i].Equals("2I")) && !(dmx_words[i].Equals("3I")) && !(dmx_words[i].Equals("4I")))
                                                     {
                                                         break;
                                                     }
-                                                    ct386.m_iF1 = int.Parse(words385[i].Substring(0, 1));
-                                                    ct386.m_cF2 = char.Parse(words385[i].Substring(1, 1));
+                                                    dmx_info.m_iF1 = int.Parse(dmx_words[i].Substring(0, 1));
+                                                    dmx_info.m_cF2 = char.Parse(dmx_words[i].Substring(1, 1));
                                                     s++;
                                                 }
                                                 else if (s == 6)
@@ -379,22 +371,22 @@ namespace Personality_Builder_X64
                                                     // uppercase letter from A to Z. char.Parse throws on
                                                     // a longer word, and the catch then ends the whole
                                                     // read.
-                                                    char ch = char.Parse(words385[i]);
+                                                    char ch = char.Parse(dmx_words[i]);
                                                     if (!ch.Equals('0') && (ch < 'A' || ch > 'Z'))
                                                     {
                                                         break;
                                                     }
-                                                    ct386.m_cG = char.Parse(words385[i]);
+                                                    dmx_info.m_cG = char.Parse(dmx_words[i]);
                                                     s++;
                                                 }
                                                 else if (s == 7)
                                                 {
                                                     // Field 7 must be exactly "1".
-                                                    if (!(words385[i].Equals("1")))
+                                                    if (!(dmx_words[i].Equals("1")))
                                                     {
                                                         break;
                                                     }
-                                                    ct386.m_iH = 1;
+                                                    dmx_info.m_iH = 1;
                                                     s++;
                                                 }
                                                 else if (s == 8)
@@ -405,25 +397,24 @@ namespace Personality_Builder_X64
                                                     // before the opening quote. For example, the fields
                                                     // 3 0 L 1 50 1N A 1 give pre = 10, so 9 characters
                                                     // are removed. Text index 1 is then the quoted name.
-                                                    string text = sline_split385[0].Remove(0, pre - 1);
-                                                    char split_char389 = '"';
-                                                    string[] text_split389 = text.Split(split_char389);
+                                                    string text = dmx_split[0].Remove(0, pre - 1);
+                                                    string[] name_split = text.Split('"');
                                                     // A name without an opening quote rejects the whole
                                                     // entry.
-                                                    if (text_split389.Length < 2)
+                                                    if (name_split.Length < 2)
                                                     {
                                                         break;
                                                     }
-                                                    ct386.m_sI = text_split389[1];
-                                                    string[] words390 = ct386.m_sI.Split(split_chars2);
+                                                    dmx_info.m_sI = name_split[1];
+                                                    string[] name_words = dmx_info.m_sI.Split(word_separators);
                                                     // The quoted name may contain spaces, so it occupies
                                                     // several words. i is advanced once for each word
                                                     // after the first, which keeps the rest of the name
                                                     // from being read as fields 9 to 11. For example,
                                                     // "Pan Fine" moves i on by one.
-                                                    for (j = 1; j < words390.Length; j++)
+                                                    for (j = 1; j < name_words.Length; j++)
                                                     {
-                                                        if (!string.IsNullOrEmpty(words390[j]) && !words390[j].Equals(""))
+                                                        if (!string.IsNullOrEmpty(name_words[j]) && !name_words[j].Equals(""))
                                                         {
                                                             i++;
                                                         }
@@ -437,39 +428,39 @@ namespace Personality_Builder_X64
                                                     // is tried on the next word. This lets leftover
                                                     // parts of a name with tabs or doubled spaces pass
                                                     // through.
-                                                    if (Microsoft.VisualBasic.Information.IsNumeric(words385[i]))
+                                                    if (Microsoft.VisualBasic.Information.IsNumeric(dmx_words[i]))
                                                     {
                                                         // Field 9 must be from 0 to 255.
-                                                        if (int.Parse(words385[i]) < 0 || int.Parse(words385[i]) > 255)
+                                                        if (int.Parse(dmx_words[i]) < 0 || int.Parse(dmx_words[i]) > 255)
                                                         {
                                                             break;
                                                         }
-                                                        ct386.m_iJ = int.Parse(words385[i]);
+                                                        dmx_info.m_iJ = int.Parse(dmx_words[i]);
                                                         s++;
                                                     }
                                                 }
                                                 else if (s == 10)
                                                 {
-                                                    if (Microsoft.VisualBasic.Information.IsNumeric(words385[i]))
+                                                    if (Microsoft.VisualBasic.Information.IsNumeric(dmx_words[i]))
                                                     {
                                                         // Fields 10 and 11 allow -1 as well as 0 to 255.
-                                                        if (int.Parse(words385[i]) < -1 || int.Parse(words385[i]) > 255)
+                                                        if (int.Parse(dmx_words[i]) < -1 || int.Parse(dmx_words[i]) > 255)
                                                         {
                                                             break;
                                                         }
-                                                        ct386.m_iK = int.Parse(words385[i]);
+                                                        dmx_info.m_iK = int.Parse(dmx_words[i]);
                                                         s++;
                                                     }
                                                 }
                                                 else if (s == 11)
                                                 {
-                                                    if (Microsoft.VisualBasic.Information.IsNumeric(words385[i]))
+                                                    if (Microsoft.VisualBasic.Information.IsNumeric(dmx_words[i]))
                                                     {
-                                                        if (int.Parse(words385[i]) < -1 || int.Parse(words385[i]) > 255)
+                                                        if (int.Parse(dmx_words[i]) < -1 || int.Parse(dmx_words[i]) > 255)
                                                         {
                                                             break;
                                                         }
-                                                        ct386.m_iL = int.Parse(words385[i]);
+                                                        dmx_info.m_iL = int.Parse(dmx_words[i]);
                                                         s++;
                                                     }
                                                 }
@@ -479,7 +470,7 @@ namespace Personality_Builder_X64
                                                 // ignored.
                                                 if (s > 11)
                                                 {
-                                                    m_perSel.m_arrayDMX.Add(ct386);
+                                                    m_perSel.m_arrayDMX.Add(dmx_info);
                                                     break;
                                                 }
                                                 else
@@ -487,7 +478,7 @@ namespace Personality_Builder_X64
                                                     // This runs only for words that were accepted, so
                                                     // pre measures just the fields already consumed
                                                     // before the name.
-                                                    pre = (short)(words385[i].Length + pre);
+                                                    pre = (short)(dmx_words[i].Length + pre);
                                                 }
                                             }
                                         }
@@ -497,7 +488,7 @@ namespace Personality_Builder_X64
                         }
                         // MACRO Command of Personality
                         // m_arrayMACRO is getting determined
-                        else if (words2[0].Trim().Equals("MACRO"))
+                        else if (words[0].Trim().Equals("MACRO"))
                         {
                             // bFlag records whether the macro is still valid. The macro is added
                             // at the end only if bFlag is still true.
@@ -509,18 +500,17 @@ namespace Personality_Builder_X64
                             mt.m_arDMX = new ArrayList();
                             mt.m_arPro = new ArrayList();
 
-                            String m_sname = "";
+                            String sname = "";
                             s = 0;
 
-                            char split_char378 = '"';
                             // The header must look like MACRO "name" index ch ch ... with the name
                             // in quotes. Without a closing quote there is no third segment, and
                             // the macro is skipped.
-                            string[] sline_split378 = sline_split2[0].Split(split_char378);
-                            if (sline_split378.Length > 2)
+                            string[] header_split = sline_split[0].Split('"');
+                            if (header_split.Length > 2)
                             {
-                                m_sname = sline_split378[1];
-                                mt.m_sName = m_sname;
+                                sname = header_split[1];
+                                mt.m_sName = sname;
                                 k = 0;
                                 // Limits the name to a width of 12. A character above 0xFF counts
                                 // as 2 and any other character as 1. The character that would take
@@ -545,14 +535,14 @@ namespace Personality_Builder_X64
                                     }
                                 }
 
-                                String[] words378 = sline_split378[2].Split(split_chars2);
-                                for (i = 0; i < words378.Length; i++)
+                                String[] header_words = header_split[2].Split(word_separators);
+                                for (i = 0; i < header_words.Length; i++)
                                 {
-                                    if (!string.IsNullOrEmpty(words378[i]) && !words378[i].Trim().Equals(""))
+                                    if (!string.IsNullOrEmpty(header_words[i]) && !header_words[i].Trim().Equals(""))
                                     {
                                         // Any word in the header that is not numeric rejects the
                                         // macro.
-                                        if ((Microsoft.VisualBasic.Information.IsNumeric(words378[i])) == false)
+                                        if ((Microsoft.VisualBasic.Information.IsNumeric(header_words[i])) == false)
                                         {
                                             bFlag = false;
                                             break;
@@ -564,11 +554,11 @@ namespace Personality_Builder_X64
                                                 // The first number is the macro index and must fit
                                                 // in a byte, otherwise the read ends. The remaining
                                                 // numbers are DMX channels.
-                                                mt.m_iIndex = byte.Parse(words378[i]);
+                                                mt.m_iIndex = byte.Parse(header_words[i]);
                                             }
                                             else
                                             {
-                                                wt = ushort.Parse(words378[i]);
+                                                wt = ushort.Parse(header_words[i]);
                                                 // The value is parsed as a ushort and then cast to
                                                 // byte, which keeps only the low 8 bits. For
                                                 // example, 300 is stored as 44.
@@ -585,33 +575,29 @@ namespace Personality_Builder_X64
                                 // reads them as commands.
                                 if (bFlag == true)
                                 {
-                                    String sline394;
-                                    m_sname = "";
-                                    while ((sline394 = sr.ReadLine()) != null)
+                                    String step_line;
+                                    sname = "";
+                                    while ((step_line = sr.ReadLine()) != null)
                                     {
-                                        if (!string.IsNullOrEmpty(sline394) && !sline394.Trim().Equals(""))
+                                        if (!string.IsNullOrEmpty(step_line) && !step_line.Trim().Equals(""))
                                         {
                                             // Steps end at MEND. "MEND " followed by more text is
                                             // also accepted.
-                                            if (sline394.Trim().Equals("MEND") || (sline394.Trim().Length > 4 && sline394.Trim().Substring(0, 5).Equals("MEND ")))
+                                            if (step_line.Trim().Equals("MEND") || (step_line.Trim().Length > 4 && step_line.Trim().Substring(0, 5).Equals("MEND ")))
                                             {
                                                 break;
                                             }
                                             else
                                             {
-                                                char split_char394 = ';';
-                                                string sline394394 = sline394.Trim();
-                                                string[] sline_split394 = sline394394.Split(split_char394);
+                                                string[] step_split = step_line.Trim().Split(comment_char);
 
-                                                if (!string.IsNullOrEmpty(sline_split394[0]) && !sline_split394[0].Trim().Equals(""))
+                                                if (!string.IsNullOrEmpty(step_split[0]) && !step_split[0].Trim().Equals(""))
                                                 {
-                                                    char split_char395 = '"';
-                                                    string sline_split394395 = sline_split394[0].Trim();
-                                                    string[] sline_split395 = sline_split394395.Split(split_char395);
+                                                    string[] step_parts = step_split[0].Trim().Split('"');
                                                     // Every step line must start with a quoted keyword.
                                                     // Any other text before the first '"' rejects the
                                                     // macro.
-                                                    if (!string.IsNullOrEmpty(sline_split395[0]) && !sline_split395[0].Trim().Equals(""))
+                                                    if (!string.IsNullOrEmpty(step_parts[0]) && !step_parts[0].Trim().Equals(""))
                                                     {
                                                         bFlag = false;
                                                         break;
@@ -621,9 +607,9 @@ namespace Personality_Builder_X64
                                                         // Only "data" and "delay" are valid step keywords,
                                                         // and the match is case-sensitive. Anything else
                                                         // rejects the macro.
-                                                        if (sline_split395[1].Equals("data") || sline_split395[1].Equals("delay"))
+                                                        if (step_parts[1].Equals("data") || step_parts[1].Equals("delay"))
                                                         {
-                                                            if (sline_split395[1].Equals("data"))
+                                                            if (step_parts[1].Equals("data"))
                                                             {
                                                                 // A data step is stored in m_arPro as tag 0 followed
                                                                 // by one value per DMX channel. The first value word
@@ -631,34 +617,34 @@ namespace Personality_Builder_X64
                                                                 // word than there are channels.
                                                                 bt = 0;
                                                                 mt.m_arPro.Add(bt);
-                                                                String[] words395 = sline_split395[2].Trim().Split(split_chars2);
+                                                                String[] step_words = step_parts[2].Trim().Split(word_separators);
                                                                 s = 0;
-                                                                for (i = 0; i < words395.Length; i++)
+                                                                for (i = 0; i < step_words.Length; i++)
                                                                 {
-                                                                    if (!string.IsNullOrEmpty(words395[i]) && !words395[i].Trim().Equals(""))
+                                                                    if (!string.IsNullOrEmpty(step_words[i]) && !step_words[i].Trim().Equals(""))
                                                                     {
                                                                         // Each value is one or two hex digits, in either
                                                                         // case. A longer word, or a character that is not a
                                                                         // hex digit, rejects the macro.
-                                                                        if (words395[i].Trim().Length > 2)
+                                                                        if (step_words[i].Trim().Length > 2)
                                                                         {
                                                                             bFlag = false;
                                                                             break;
                                                                         }
                                                                         else
                                                                         {
-                                                                            String temp_ach = words395[i].Trim();
+                                                                            String temp_ach = step_words[i].Trim();
                                                                             if (temp_ach[0].Equals('1') || temp_ach[0].Equals('2') || temp_ach[0].Equals('3') || temp_ach[0].Equals('4') || temp_ach[0].Equals('5') || temp_ach[0].Equals('6') ||
                                                                                 temp_ach[0].Equals('7') || temp_ach[0].Equals('8') || temp_ach[0].Equals('9') || temp_ach[0].Equals('0') || temp_ach[0].Equals('a') || temp_ach[0].Equals('b') ||
                                                                                 temp_ach[0].Equals('c') || temp_ach[0].Equals('d') || temp_ach[0].Equals('e') || temp_ach[0].Equals('f') || temp_ach[0].Equals('A') || temp_ach[0].Equals('B') ||
                                                                                 temp_ach[0].Equals('C') || temp_ach[0].Equals('D') || temp_ach[0].Equals('E') || temp_ach[0].Equals('F'))
                                                                             {
                                                                                 if (temp_ach[0] >= '0' && temp_ach[0] <= '9')
-                                                                                    bt = (byte)(temp_ach[0] - 48);
+                                                                                    bt = (byte)(temp_ach[0] - '0');
                                                                                 else if (temp_ach[0] >= 'A' && temp_ach[0] <= 'F')
-                                                                                    bt = (byte)(temp_ach[0] - 65 + 10);
+                                                                                    bt = (byte)(temp_ach[0] - 'A' + 10);
                                                                                 else
-                                                                                    bt = (byte)(temp_ach[0] - 97 + 10);
+                                                                                    bt = (byte)(temp_ach[0] - 'a' + 10);
 
                                                                                 if (temp_ach.Length == 1)
                                                                                 {
@@ -681,11 +667,11 @@ namespace Personality_Builder_X64
                                                                                         bt = (byte)(bt << 4);
 
                                                                                         if (temp_ach[1] >= '0' && temp_ach[1] <= '9')
-                                                                                            wt = (ushort)(temp_ach[1] - 48);
+                                                                                            wt = (ushort)(temp_ach[1] - '0');
                                                                                         else if (temp_ach[1] >= 'A' && temp_ach[1] <= 'F')
-                                                                                            wt = (ushort)(temp_ach[1] - 65 + 10);
+                                                                                            wt = (ushort)(temp_ach[1] - 'A' + 10);
                                                                                         else
-                                                                                            wt = (ushort)(temp_ach[1] - 97 + 10);
+                                                                                            wt = (ushort)(temp_ach[1] - 'a' + 10);
 
                                                                                         bt = (byte)(bt | wt);
 
@@ -738,15 +724,15 @@ namespace Personality_Builder_X64
                                                                 // bytes. The first word must be "1", which serves as
                                                                 // the tag. If it is not, the rest of the line is
                                                                 // ignored and the macro is still kept.
-                                                                String[] words395 = sline_split395[2].Trim().Split(split_chars2);
+                                                                String[] step_words = step_parts[2].Trim().Split(word_separators);
                                                                 s = 0;
-                                                                for (i = 0; i < words395.Length; i++)
+                                                                for (i = 0; i < step_words.Length; i++)
                                                                 {
-                                                                    if (!string.IsNullOrEmpty(words395[i]) && !words395[i].Trim().Equals(""))
+                                                                    if (!string.IsNullOrEmpty(step_words[i]) && !step_words[i].Trim().Equals(""))
                                                                     {
                                                                         if (s == 0)
                                                                         {
-                                                                            if (!words395[i].Trim().Equals("1"))
+                                                                            if (!step_words[i].Trim().Equals("1"))
                                                                             {
                                                                                 break;
                                                                             }
@@ -759,7 +745,7 @@ namespace Personality_Builder_X64
                                                                         }
                                                                         else if (s == 1)
                                                                         {
-                                                                            String temp_ach = words395[i].Trim();
+                                                                            String temp_ach = step_words[i].Trim();
                                                                             if (temp_ach.Length > 2)
                                                                             {
                                                                                 bFlag = false;
@@ -773,11 +759,11 @@ namespace Personality_Builder_X64
                                                                                     temp_ach[0].Equals('C') || temp_ach[0].Equals('D') || temp_ach[0].Equals('E') || temp_ach[0].Equals('F'))
                                                                                 {
                                                                                     if (temp_ach[0] >= '0' && temp_ach[0] <= '9')
-                                                                                        bt = (byte)(temp_ach[0] - 48);
+                                                                                        bt = (byte)(temp_ach[0] - '0');
                                                                                     else if (temp_ach[0] >= 'A' && temp_ach[0] <= 'F')
-                                                                                        bt = (byte)(temp_ach[0] - 65 + 10);
+                                                                                        bt = (byte)(temp_ach[0] - 'A' + 10);
                                                                                     else
-                                                                                        bt = (byte)(temp_ach[0] - 97 + 10);
+                                                                                        bt = (byte)(temp_ach[0] - 'a' + 10);
 
                                                                                     // Unlike data steps, every hex word after the tag is
                                                                                     // stored, and the number of words is not checked
@@ -797,11 +783,11 @@ namespace Personality_Builder_X64
                                                                                             bt = (byte)(bt << 4);
 
                                                                                             if (temp_ach[1] >= '0' && temp_ach[1] <= '9')
-                                                                                                wt = (ushort)(temp_ach[1] - 48);
+                                                                                                wt = (ushort)(temp_ach[1] - '0');
                                                                                             else if (temp_ach[1] >= 'A' && temp_ach[1] <= 'F')
-                                                                                                wt = (ushort)(temp_ach[1] - 65 + 10);
+                                                                                                wt = (ushort)(temp_ach[1] - 'A' + 10);
                                                                                             else
-                                                                                                wt = (ushort)(temp_ach[1] - 97 + 10);
+                                                                                                wt = (ushort)(temp_ach[1] - 'a' + 10);
 
                                                                                             bt = (byte)(bt | wt);
                                                                                             mt.m_arPro.Add(bt);
@@ -855,7 +841,7 @@ namespace Personality_Builder_X64
                         }
                         // PFTABLE Command of Personality
                         // m_arrayPFTABLE[] is getting determined
-                        else if (words2[0].Trim().Equals("PFTABLE"))
+                        else if (words[0].Trim().Equals("PFTABLE"))
                         {
                             bool bFlag = false;
                             CFPalette pft = new CFPalette();
@@ -865,23 +851,22 @@ namespace Personality_Builder_X64
                             pft.m_arDMX = new ArrayList();
                             pft.m_arName = new ArrayList();
 
-                            string m_sname = "";
+                            string sname = "";
                             s = 0;
-                            char split_char400 = '"';
                             // The header must look like PFTABLE "name" n ch ch .... As with the
                             // macro header, the first number is not stored and the rest are DMX
                             // channels, each cast to byte.
-                            string[] sline_split400 = sline_split2[0].Split(split_char400);
-                            if (sline_split400.Length > 2)
+                            string[] header_split = sline_split[0].Split('"');
+                            if (header_split.Length > 2)
                             {
-                                pft.m_sName = sline_split400[1];
-                                m_sname = "\"" + sline_split400[1] + "\"";
-                                String[] words400 = sline_split400[2].Split(split_chars2);
-                                for (i = 0; i < words400.Length; i++)
+                                pft.m_sName = header_split[1];
+                                sname = "\"" + header_split[1] + "\"";
+                                String[] header_words = header_split[2].Split(word_separators);
+                                for (i = 0; i < header_words.Length; i++)
                                 {
-                                    if (!string.IsNullOrEmpty(words400[i]) && !words400[i].Trim().Equals(""))
+                                    if (!string.IsNullOrEmpty(header_words[i]) && !header_words[i].Trim().Equals(""))
                                     {
-                                        if ((Microsoft.VisualBasic.Information.IsNumeric(words400[i])) == false)
+                                        if ((Microsoft.VisualBasic.Information.IsNumeric(header_words[i])) == false)
                                         {
                                             bFlag = false;
                                             break;
@@ -890,12 +875,12 @@ namespace Personality_Builder_X64
                                         {
                                             if (s > 0)
                                             {
-                                                pft.m_arDMX.Add((byte)short.Parse(words400[i]));
+                                                pft.m_arDMX.Add((byte)short.Parse(header_words[i]));
                                             }
                                         }
                                         s++;
 
-                                        m_sname = m_sname + " " + words400[i];
+                                        sname = sname + " " + header_words[i];
                                         bFlag = true;
                                     }
                                 }
@@ -904,34 +889,30 @@ namespace Personality_Builder_X64
                                 // consumed.
                                 if ((bFlag == true) && (pft.m_arDMX.Count > 0))
                                 {
-                                    m_sname = "";
-                                    String sline401;
-                                    while ((sline401 = sr.ReadLine()) != null)
+                                    sname = "";
+                                    String row_line;
+                                    while ((row_line = sr.ReadLine()) != null)
                                     {
-                                        if (!string.IsNullOrEmpty(sline401) && !sline401.Trim().Equals(""))
+                                        if (!string.IsNullOrEmpty(row_line) && !row_line.Trim().Equals(""))
                                         {
                                             // Rows end at PFEND. "PFEND " followed by more text is
                                             // also accepted.
-                                            if (sline401.Trim().Equals("PFEND") || (sline401.Trim().Length > 5 && sline401.Trim().Substring(0, 6).Equals("PFEND ")))
+                                            if (row_line.Trim().Equals("PFEND") || (row_line.Trim().Length > 5 && row_line.Trim().Substring(0, 6).Equals("PFEND ")))
                                             {
                                                 break;
                                             }
                                             else
                                             {
-                                                char split_char401 = ';';
-                                                string sline401401 = sline401.Trim();
-                                                string[] sline_split401 = sline401401.Split(split_char401);
+                                                string[] row_split = row_line.Trim().Split(comment_char);
 
-                                                if (!string.IsNullOrEmpty(sline_split401[0]) && !sline_split401[0].Trim().Equals(""))
+                                                if (!string.IsNullOrEmpty(row_split[0]) && !row_split[0].Trim().Equals(""))
                                                 {
-                                                    char split_char402 = '"';
-                                                    string sline_split401402 = sline_split401[0].Trim();
-                                                    string[] sline_split402 = sline_split401402.Split(split_char402);
+                                                    string[] row_parts = row_split[0].Trim().Split('"');
                                                     // A line that does not start with a quote stops
                                                     // reading rows without clearing bFlag. The rows read
                                                     // so far are kept, and the following lines are read
                                                     // as commands.
-                                                    if (!string.IsNullOrEmpty(sline_split402[0]) && !sline_split402[0].Trim().Equals(""))
+                                                    if (!string.IsNullOrEmpty(row_parts[0]) && !row_parts[0].Trim().Equals(""))
                                                     {
                                                         break;
                                                     }
@@ -940,15 +921,15 @@ namespace Personality_Builder_X64
                                                         // A row needs a quoted name followed by values. If
                                                         // the closing quote is missing, the index fails and
                                                         // the catch ends the whole read.
-                                                        String[] words401 = sline_split402[2].Trim().Split(split_chars2);
-                                                        pft.m_arName.Add(sline_split402[1]);
-                                                        m_sname = "\"" + sline_split402[1] + "\"";
+                                                        String[] row_words = row_parts[2].Trim().Split(word_separators);
+                                                        pft.m_arName.Add(row_parts[1]);
+                                                        sname = "\"" + row_parts[1] + "\"";
                                                         s = 0;
-                                                        for (i = 0; i < words401.Length; i++)
+                                                        for (i = 0; i < row_words.Length; i++)
                                                         {
-                                                            if (!string.IsNullOrEmpty(words401[i]) && !words401[i].Trim().Equals(""))
+                                                            if (!string.IsNullOrEmpty(row_words[i]) && !row_words[i].Trim().Equals(""))
                                                             {
-                                                                if (words401[i].Trim().Length > 3)
+                                                                if (row_words[i].Trim().Length > 3)
                                                                 {
                                                                     bFlag = false;
                                                                     break;
@@ -960,9 +941,9 @@ namespace Personality_Builder_X64
                                                                         // The first word of a row is the palette number in
                                                                         // decimal, up to three characters. It is cast to
                                                                         // byte, so 300 would be stored as 44.
-                                                                        if ((Microsoft.VisualBasic.Information.IsNumeric(words401[i])))
+                                                                        if ((Microsoft.VisualBasic.Information.IsNumeric(row_words[i])))
                                                                         {
-                                                                            j = int.Parse(words401[i]);
+                                                                            j = int.Parse(row_words[i]);
                                                                             pft.m_arPal.Add((byte)j);
                                                                             s++;
                                                                         }
@@ -977,18 +958,18 @@ namespace Personality_Builder_X64
                                                                         // Each later word is one or two hex digits and goes
                                                                         // into m_arVal. For example, "C8" gives 12 << 4 | 8
                                                                         // = 200.
-                                                                        String temp_ach = words401[i].Trim();
+                                                                        String temp_ach = row_words[i].Trim();
                                                                         if (temp_ach.Substring(0, 1).Equals("1") || temp_ach.Substring(0, 1).Equals("2") || temp_ach.Substring(0, 1).Equals("3") || temp_ach.Substring(0, 1).Equals("4") || temp_ach.Substring(0, 1).Equals("5") || temp_ach.Substring(0, 1).Equals("6") ||
                                                                             temp_ach.Substring(0, 1).Equals("7") || temp_ach.Substring(0, 1).Equals("8") || temp_ach.Substring(0, 1).Equals("9") || temp_ach.Substring(0, 1).Equals("0") || temp_ach.Substring(0, 1).Equals("a") || temp_ach.Substring(0, 1).Equals("b") ||
                                                                             temp_ach.Substring(0, 1).Equals("c") || temp_ach.Substring(0, 1).Equals("d") || temp_ach.Substring(0, 1).Equals("e") || temp_ach.Substring(0, 1).Equals("f") || temp_ach.Substring(0, 1).Equals("A") || temp_ach.Substring(0, 1).Equals("B") ||
                                                                             temp_ach.Substring(0, 1).Equals("C") || temp_ach.Substring(0, 1).Equals("D") || temp_ach.Substring(0, 1).Equals("E") || temp_ach.Substring(0, 1).Equals("F"))
                                                                         {
                                                                             if (temp_ach[0] >= '0' && temp_ach[0] <= '9')
-                                                                                j = temp_ach[0] - 48;
+                                                                                j = temp_ach[0] - '0';
                                                                             else if (temp_ach[0] >= 'A' && temp_ach[0] <= 'F')
-                                                                                j = temp_ach[0] - 65 + 10;
+                                                                                j = temp_ach[0] - 'A' + 10;
                                                                             else
-                                                                                j = temp_ach[0] - 97 + 10;
+                                                                                j = temp_ach[0] - 'a' + 10;
 
                                                                             if (temp_ach.Length == 1)
                                                                             {
@@ -1012,11 +993,11 @@ namespace Personality_Builder_X64
                                                                                     j = j << 4;
 
                                                                                     if (temp_ach[1] >= '0' && temp_ach[1] <= '9')
-                                                                                        uc = (ushort)(temp_ach[1] - 48);
+                                                                                        uc = (ushort)(temp_ach[1] - '0');
                                                                                     else if (temp_ach[1] >= 'A' && temp_ach[1] <= 'F')
-                                                                                        uc = (ushort)(temp_ach[1] - 65 + 10);
+                                                                                        uc = (ushort)(temp_ach[1] - 'A' + 10);
                                                                                     else
-                                                                                        uc = (ushort)(temp_ach[1] - 97 + 10);
+                                                                                        uc = (ushort)(temp_ach[1] - 'a' + 10);
 
                                                                                     j = (int)(uc | j);
                                                                                     if (s == 0)
