@@ -15,14 +15,14 @@ namespace PersonalityEditor
 {
     public partial class PaletteEdit : Form
     {
-        public CFPalette m_macCur;
+        public CFPalette m_palCur;
         public ArrayList m_arpalList;
         public ArrayList m_arbyDMX;
         public ArrayList m_arsDMX;
         public ArrayList m_arbyDMXList;
         private Button btnSwop;
         private DataGridViewTextBoxColumn colPalName;
-        private bool m_blbMacro;
+        private bool m_blbPalette;
 
         private IContainer components;
 
@@ -38,7 +38,7 @@ namespace PersonalityEditor
 
         private Button btnRemoveDMXNO;
 
-        private TextBox tbMacroName;
+        private TextBox tbPaletteName;
 
         private Button btnAddDMXNO;
 
@@ -66,7 +66,7 @@ namespace PersonalityEditor
                 this.m_arpalList = new ArrayList();
                 this.m_arsDMX = new ArrayList();
                 this.m_arbyDMXList = new ArrayList();
-                this.m_blbMacro = true;
+                this.m_blbPalette = true;
                 this.dgvActionList.Rows[0].Height = 35;
                 DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn dataGridViewNumericUpDownColumn = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
                 dataGridViewNumericUpDownColumn.HeaderText = "素材编号";
@@ -100,7 +100,7 @@ namespace PersonalityEditor
             this.label4 = new Label();
             this.label2 = new Label();
             this.btnRemoveDMXNO = new Button();
-            this.tbMacroName = new TextBox();
+            this.tbPaletteName = new TextBox();
             this.btnAddDMXNO = new Button();
             this.lbDMXNO = new ListBox();
             this.label3 = new Label();
@@ -140,7 +140,7 @@ namespace PersonalityEditor
             this.groupBox1.Controls.Add(this.label4);
             this.groupBox1.Controls.Add(this.label2);
             this.groupBox1.Controls.Add(this.btnRemoveDMXNO);
-            this.groupBox1.Controls.Add(this.tbMacroName);
+            this.groupBox1.Controls.Add(this.tbPaletteName);
             this.groupBox1.Controls.Add(this.btnAddDMXNO);
             this.groupBox1.Controls.Add(this.lbDMXNO);
             this.groupBox1.Controls.Add(this.label3);
@@ -187,12 +187,12 @@ namespace PersonalityEditor
             this.btnRemoveDMXNO.Text = "<<";
             this.btnRemoveDMXNO.UseVisualStyleBackColor = true;
             this.btnRemoveDMXNO.Click += new EventHandler(this.btnRemoveDMXNO_Click);
-            this.tbMacroName.Enabled = false;
-            this.tbMacroName.Location = new Point(101, 26);
-            this.tbMacroName.Name = "tbMacroName";
-            this.tbMacroName.Size = new Size(139, 26);
-            this.tbMacroName.TabIndex = 72;
-            this.tbMacroName.TextChanged += new EventHandler(this.tbMacroName_TextChanged);
+            this.tbPaletteName.Enabled = false;
+            this.tbPaletteName.Location = new Point(101, 26);
+            this.tbPaletteName.Name = "tbPaletteName";
+            this.tbPaletteName.Size = new Size(139, 26);
+            this.tbPaletteName.TabIndex = 72;
+            this.tbPaletteName.TextChanged += new EventHandler(this.tbPaletteName_TextChanged);
             this.btnAddDMXNO.Enabled = false;
             this.btnAddDMXNO.Location = new Point(165, 84);
             this.btnAddDMXNO.Name = "btnAddDMXNO";
@@ -221,7 +221,7 @@ namespace PersonalityEditor
             this.lbPalette.Name = "lbPalette";
             this.lbPalette.Size = new Size(138, 292);
             this.lbPalette.TabIndex = 79;
-            this.lbPalette.SelectedIndexChanged += new EventHandler(this.lbMacro_SelectedIndexChanged);
+            this.lbPalette.SelectedIndexChanged += new EventHandler(this.lbPalette_SelectedIndexChanged);
             this.btnDelete.BackColor = Color.RoyalBlue;
             this.btnDelete.Cursor = Cursors.Hand;
             this.btnDelete.ForeColor = Color.White;
@@ -276,7 +276,7 @@ namespace PersonalityEditor
 
         private void fnWriteDMXPro()
         {
-            CFPalette curCPalette = this.m_macCur;
+            CFPalette curCPalette = this.m_palCur;
             if (curCPalette != null)
             {
                 curCPalette.m_arVal.Clear();
@@ -288,15 +288,15 @@ namespace PersonalityEditor
                         if ((this.dgvActionList.Rows[i].Cells[0].Value != null))
                         {
                             int j = 0;
-                            if (0 < this.m_macCur.m_arDMX.Count)
+                            if (0 < this.m_palCur.m_arDMX.Count)
                             {
                                 do
                                 {
                                     byte b = byte.Parse(this.dgvActionList.Rows[i].Cells[j + 2].Value.ToString());
-                                    this.m_macCur.m_arVal.Add(b);
+                                    this.m_palCur.m_arVal.Add(b);
                                     j = j + 1;
                                 }
-                                while (j < this.m_macCur.m_arDMX.Count);
+                                while (j < this.m_palCur.m_arDMX.Count);
                             }
                         }
                         i = i + 1;
@@ -351,16 +351,16 @@ namespace PersonalityEditor
             }
         }
 
-        private void lbMacro_SelectedIndexChanged(object sender, EventArgs e)
+        private void lbPalette_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if ((this.m_blbMacro))
+            if ((this.m_blbPalette))
             {
                 if ((this.lbPalette.SelectedIndex >= 0))
                 {
-                    this.m_macCur = (CFPalette)this.m_arpalList[this.lbPalette.SelectedIndex];
-                    if (!(this.tbMacroName.Enabled))
+                    this.m_palCur = (CFPalette)this.m_arpalList[this.lbPalette.SelectedIndex];
+                    if (!(this.tbPaletteName.Enabled))
                     {
-                        this.tbMacroName.Enabled = true;
+                        this.tbPaletteName.Enabled = true;
                         this.lbDMXNO.Enabled = true;
                         this.btnAddDMXNO.Enabled = true;
                         this.btnRemoveDMXNO.Enabled = true;
@@ -368,15 +368,15 @@ namespace PersonalityEditor
                         this.dgvActionList.Enabled = true;
                         this.btnDelAction.Enabled = true;
                     }
-                    this.tbMacroName.Text = this.m_macCur.m_sName;
+                    this.tbPaletteName.Text = this.m_palCur.m_sName;
                     this.fnSetDMXList();
                     this.fnSetDataGridViewCellEnable();
                 }
                 else
                 {
-                    this.m_macCur = null;
-                    this.tbMacroName.Enabled = false;
-                    this.tbMacroName.Text = "";
+                    this.m_palCur = null;
+                    this.tbPaletteName.Enabled = false;
+                    this.tbPaletteName.Text = "";
                     this.lbDMXNO.Enabled = false;
                     this.lbDMXNO.Items.Clear();
                     this.btnAddDMXNO.Enabled = false;
@@ -399,25 +399,25 @@ namespace PersonalityEditor
 
         private void fnSetDataGridViewCellEnable()
         {
-            CFPalette curCPalette = this.m_macCur;
+            CFPalette curCPalette = this.m_palCur;
             if (curCPalette != null)
             {
                 int count = curCPalette.m_arDMX.Count;
                 int i = 0;
-                if (0 < this.m_macCur.m_arPal.Count)
+                if (0 < this.m_palCur.m_arPal.Count)
                 {
                     int num = 0;
                     do
                     {
-                        object[] array = new object[this.m_macCur.m_arDMX.Count + 2];
-                        array[0] = (byte)this.m_macCur.m_arPal[i];
-                        array[1] = (string)this.m_macCur.m_arName[i];
+                        object[] array = new object[this.m_palCur.m_arDMX.Count + 2];
+                        array[0] = (byte)this.m_palCur.m_arPal[i];
+                        array[1] = (string)this.m_palCur.m_arName[i];
                         int j = 0;
                         if (0 < count)
                         {
                             do
                             {
-                                byte b = (byte)this.m_macCur.m_arVal[num + j];
+                                byte b = (byte)this.m_palCur.m_arVal[num + j];
                                 array[j + 2] = b;
                                 j = j + 1;
                             }
@@ -437,9 +437,9 @@ namespace PersonalityEditor
                         i = i + 1;
                         num = count + num;
                     }
-                    while (i < this.m_macCur.m_arPal.Count);
+                    while (i < this.m_palCur.m_arPal.Count);
                 }
-                if ((this.m_macCur.m_arDMX.Count == 0))
+                if ((this.m_palCur.m_arDMX.Count == 0))
                 {
                     this.dgvActionList.Columns[0].ReadOnly = true;
                     this.dgvActionList.Columns[1].ReadOnly = true;
@@ -456,7 +456,7 @@ namespace PersonalityEditor
         {
             this.m_arbyDMXList.Clear();
             this.lbDMXNO.Items.Clear();
-            if ((this.m_macCur != null))
+            if ((this.m_palCur != null))
             {
                 if (0 < this.m_arbyDMX.Count)
                 {
@@ -467,12 +467,12 @@ namespace PersonalityEditor
                         b = (byte)this.m_arbyDMX[i];
                         bool used = false;
                         int j = 0;
-                        if (0 < this.m_macCur.m_arDMX.Count)
+                        if (0 < this.m_palCur.m_arDMX.Count)
                         {
                             byte b2;
                             do
                             {
-                                b2 = (byte)this.m_macCur.m_arDMX[j];
+                                b2 = (byte)this.m_palCur.m_arDMX[j];
                                 if ((b == b2))
                                 {
                                     used = true;
@@ -480,7 +480,7 @@ namespace PersonalityEditor
                                 }
                                 j = j + 1;
                             }
-                            while (j < this.m_macCur.m_arDMX.Count);
+                            while (j < this.m_palCur.m_arDMX.Count);
                         }
                         if (!used)
                         {
@@ -502,11 +502,11 @@ namespace PersonalityEditor
                     while (2 < this.dgvActionList.Columns.Count);
                 }
                 int num = 0;
-                if (0 < this.m_macCur.m_arDMX.Count)
+                if (0 < this.m_palCur.m_arDMX.Count)
                 {
                     do
                     {
-                        byte b2 = (byte)this.m_macCur.m_arDMX[num];
+                        byte b2 = (byte)this.m_palCur.m_arDMX[num];
                         bool flag = true;
                         int j = 0;
                         if (0 < this.m_arbyDMX.Count)
@@ -540,28 +540,28 @@ namespace PersonalityEditor
                         this.dgvActionList.Columns.Add(dataGridViewNumericUpDownColumn);
                         num = num + 1;
                     }
-                    while (num < this.m_macCur.m_arDMX.Count);
+                    while (num < this.m_palCur.m_arDMX.Count);
                 }
             }
         }
 
-        private void tbMacroName_TextChanged(object sender, EventArgs e)
+        private void tbPaletteName_TextChanged(object sender, EventArgs e)
         {
             int num = 0;
-            if ((this.m_macCur != null))
+            if ((this.m_palCur != null))
             {
-                if ((this.tbMacroName.Text.Contains(";") || this.tbMacroName.Text.Contains("\"") || this.tbMacroName.Text.Contains("'")))
+                if ((this.tbPaletteName.Text.Contains(";") || this.tbPaletteName.Text.Contains("\"") || this.tbPaletteName.Text.Contains("'")))
                 {
-                    this.tbMacroName.Text = this.tbMacroName.Text.Replace(';', '_');
-                    this.tbMacroName.Text = this.tbMacroName.Text.Replace('"', '_');
-                    this.tbMacroName.Text = this.tbMacroName.Text.Replace('\'', '_');
+                    this.tbPaletteName.Text = this.tbPaletteName.Text.Replace(';', '_');
+                    this.tbPaletteName.Text = this.tbPaletteName.Text.Replace('"', '_');
+                    this.tbPaletteName.Text = this.tbPaletteName.Text.Replace('\'', '_');
                 }
                 int i = 0;
-                if (0 < this.tbMacroName.Text.Length)
+                if (0 < this.tbPaletteName.Text.Length)
                 {
                     do
                     {
-                        if ((this.tbMacroName.Text[i] > 255u))
+                        if ((this.tbPaletteName.Text[i] > 255u))
                         {
                             num += 2;
                         }
@@ -571,32 +571,32 @@ namespace PersonalityEditor
                         }
                         if (num > 32)
                         {
-                            this.tbMacroName.Text = this.tbMacroName.Text.Substring(0, i);
+                            this.tbPaletteName.Text = this.tbPaletteName.Text.Substring(0, i);
                             MessageBox.Show("字符串长度必须小于 32");
                             break;
                         }
                         i++;
                     }
-                    while (i < this.tbMacroName.Text.Length);
+                    while (i < this.tbPaletteName.Text.Length);
                 }
-                this.m_macCur.m_sName = this.tbMacroName.Text;
-                this.m_blbMacro = false;
-                CFPalette curCPalette = this.m_macCur;
+                this.m_palCur.m_sName = this.tbPaletteName.Text;
+                this.m_blbPalette = false;
+                CFPalette curCPalette = this.m_palCur;
                 this.lbPalette.Items[curCPalette.m_iIndex] = curCPalette.m_sName;
-                this.m_blbMacro = true;
-                this.tbMacroName.SelectionStart = this.tbMacroName.Text.Length;
+                this.m_blbPalette = true;
+                this.tbPaletteName.SelectionStart = this.tbPaletteName.Text.Length;
             }
         }
 
         private void btnAddDMXNO_Click(object sender, EventArgs e)
         {
             int num = 255;
-            if ((this.m_macCur != null && this.lbDMXNO.SelectedIndex >= 0))
+            if ((this.m_palCur != null && this.lbDMXNO.SelectedIndex >= 0))
             {
                 int selectedIndex = this.lbDMXNO.SelectedIndex;
                 this.lbDMXNO.SelectedIndex = -1;
                 byte b = (byte)this.m_arbyDMXList[selectedIndex];
-                this.m_macCur.m_arDMX.Add(b);
+                this.m_palCur.m_arDMX.Add(b);
                 DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn dataGridViewNumericUpDownColumn = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
                 string text = "";
                 int i = 0;
@@ -634,16 +634,16 @@ namespace PersonalityEditor
                         }
                         if ((this.dgvActionList.Rows[j].Cells[0].Value == null))
                         {
-                            if ((this.dgvActionList.Rows[j].Cells[this.m_macCur.m_arDMX.Count + 1].Value != null))
+                            if ((this.dgvActionList.Rows[j].Cells[this.m_palCur.m_arDMX.Count + 1].Value != null))
                             {
-                                this.dgvActionList.Rows[j].Cells[this.m_macCur.m_arDMX.Count + 1].Value = null;
+                                this.dgvActionList.Rows[j].Cells[this.m_palCur.m_arDMX.Count + 1].Value = null;
                             }
-                            this.dgvActionList.Rows[j].Cells[this.m_macCur.m_arDMX.Count + 1].ReadOnly = true;
+                            this.dgvActionList.Rows[j].Cells[this.m_palCur.m_arDMX.Count + 1].ReadOnly = true;
                         }
                         else
                         {
-                            this.dgvActionList.Rows[j].Cells[this.m_macCur.m_arDMX.Count + 1].ReadOnly = false;
-                            this.dgvActionList.Rows[j].Cells[this.m_macCur.m_arDMX.Count + 1].Value = (byte)0;
+                            this.dgvActionList.Rows[j].Cells[this.m_palCur.m_arDMX.Count + 1].ReadOnly = false;
+                            this.dgvActionList.Rows[j].Cells[this.m_palCur.m_arDMX.Count + 1].Value = (byte)0;
                         }
                         j = j + 1;
                     }
@@ -655,12 +655,12 @@ namespace PersonalityEditor
 
         private void btnRemoveDMXNO_Click(object sender, EventArgs e)
         {
-            if ((this.m_macCur != null && this.dgvActionList.SelectedCells.Count > 0))
+            if ((this.m_palCur != null && this.dgvActionList.SelectedCells.Count > 0))
             {
                 int columnIndex = this.dgvActionList.SelectedCells[0].ColumnIndex;
                 if (columnIndex > 1)
                 {
-                    byte b = (byte)this.m_macCur.m_arDMX[columnIndex - 2];
+                    byte b = (byte)this.m_palCur.m_arDMX[columnIndex - 2];
                     if (!(this.dgvActionList.Columns[columnIndex].HeaderText.Substring(0, 1).Equals("未")))
                     {
                         this.m_arbyDMXList.Add(b);
@@ -680,13 +680,13 @@ namespace PersonalityEditor
                         }
                     }
                     this.dgvActionList.Columns.RemoveAt(columnIndex);
-                    this.m_macCur.m_arDMX.RemoveAt(columnIndex - 2);
-                    this.m_macCur.m_arVal.Clear();
-                    if ((this.m_macCur.m_arDMX.Count == 0))
+                    this.m_palCur.m_arDMX.RemoveAt(columnIndex - 2);
+                    this.m_palCur.m_arVal.Clear();
+                    if ((this.m_palCur.m_arDMX.Count == 0))
                     {
                         this.dgvActionList.Rows.Clear();
-                        this.m_macCur.m_arPal.Clear();
-                        this.m_macCur.m_arName.Clear();
+                        this.m_palCur.m_arPal.Clear();
+                        this.m_palCur.m_arName.Clear();
                         this.dgvActionList.Rows[0].Cells[0].ReadOnly = true;
                         this.dgvActionList.Rows[0].Cells[1].ReadOnly = true;
                     }
@@ -716,7 +716,7 @@ namespace PersonalityEditor
         {
             if (NewRowEdit.fnDefer(this.dgvActionList, e, dgvActionList_RowsAdded, dgvActionList_CellEndEdit))
                 return;
-            if ((this.m_macCur != null))
+            if ((this.m_palCur != null))
             {
                 DataGridViewRow row = this.dgvActionList.Rows[e.RowIndex];
                 if ((e.ColumnIndex == 0))
@@ -736,14 +736,14 @@ namespace PersonalityEditor
                         }
                         while (i < this.dgvActionList.Columns.Count);
                         byte b = byte.Parse(row.Cells[0].Value.ToString());
-                        if ((e.RowIndex < this.m_macCur.m_arPal.Count))
+                        if ((e.RowIndex < this.m_palCur.m_arPal.Count))
                         {
-                            this.m_macCur.m_arPal[e.RowIndex] = b;
+                            this.m_palCur.m_arPal[e.RowIndex] = b;
                         }
                         else
                         {
-                            this.m_macCur.m_arPal.Add(b);
-                            this.m_macCur.m_arName.Add("");
+                            this.m_palCur.m_arPal.Add(b);
+                            this.m_palCur.m_arName.Add("");
                         }
                         this.fnWriteDMXPro();
                     }
@@ -767,25 +767,25 @@ namespace PersonalityEditor
                         i++;
                     }
                     row.Cells[1].Value = text;
-                    this.m_macCur.m_arName[e.RowIndex] = text;
+                    this.m_palCur.m_arName[e.RowIndex] = text;
                 }
                 else
                 {
-                    this.m_macCur.m_arVal[e.RowIndex * this.m_macCur.m_arDMX.Count + e.ColumnIndex - 2] = byte.Parse(row.Cells[e.ColumnIndex].Value.ToString());
+                    this.m_palCur.m_arVal[e.RowIndex * this.m_palCur.m_arDMX.Count + e.ColumnIndex - 2] = byte.Parse(row.Cells[e.ColumnIndex].Value.ToString());
                 }
             }
         }
 
         private void btnDelAction_Click(object sender, EventArgs e)
         {
-            if ((this.m_macCur != null && this.dgvActionList.SelectedCells.Count > 0))
+            if ((this.m_palCur != null && this.dgvActionList.SelectedCells.Count > 0))
             {
                 int rowIndex = this.dgvActionList.SelectedCells[0].RowIndex;
                 if ((this.dgvActionList.Rows[rowIndex].Cells[0].Value != null))
                 {
                     this.dgvActionList.Rows.RemoveAt(rowIndex);
-                    this.m_macCur.m_arPal.RemoveAt(rowIndex);
-                    this.m_macCur.m_arName.RemoveAt(rowIndex);
+                    this.m_palCur.m_arPal.RemoveAt(rowIndex);
+                    this.m_palCur.m_arName.RemoveAt(rowIndex);
                     this.fnWriteDMXPro();
                 }
             }
@@ -805,12 +805,12 @@ namespace PersonalityEditor
 
         private void btnSwop_Click(object sender, EventArgs e)
         {
-            if ((this.m_macCur != null && this.lbDMXNO.SelectedIndex >= 0 && this.dgvActionList.SelectedCells.Count > 0))
+            if ((this.m_palCur != null && this.lbDMXNO.SelectedIndex >= 0 && this.dgvActionList.SelectedCells.Count > 0))
             {
                 int columnIndex = this.dgvActionList.SelectedCells[0].ColumnIndex;
                 if (columnIndex > 1)
                 {
-                    byte oldChannel = (byte)this.m_macCur.m_arDMX[columnIndex - 2];
+                    byte oldChannel = (byte)this.m_palCur.m_arDMX[columnIndex - 2];
                     if ((this.dgvActionList.Columns[columnIndex].HeaderText.Substring(0, 1).Equals("未")))
                     {
                         this.dgvActionList.Columns[columnIndex].DefaultCellStyle.BackColor = this.dgvActionList.DefaultCellStyle.BackColor;
@@ -837,7 +837,7 @@ namespace PersonalityEditor
                     int selectedIndex = this.lbDMXNO.SelectedIndex;
                     this.lbDMXNO.SelectedIndex = -1;
                     byte b = (byte)this.m_arbyDMXList[selectedIndex];
-                    this.m_macCur.m_arDMX[columnIndex - 2] = b;
+                    this.m_palCur.m_arDMX[columnIndex - 2] = b;
                     string text = "";
                     int j = 0;
                     if (0 < this.m_arbyDMX.Count)

@@ -28,19 +28,19 @@ namespace PersonalityEditor
             // Row 0 is the grid's new-row placeholder, which already exists because the designer
             // added the display and formula columns.
             dgvActionList.Rows[0].Height = 35;          // 设定行高
-            DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn cell = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
-            cell.HeaderText = "高值";
-            cell.ReadOnly = false;
-            cell.Maximum = intRange;
-            dgvActionList.Columns.Insert(0, cell);
+            DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn column = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
+            column.HeaderText = "高值";
+            column.ReadOnly = false;
+            column.Maximum = intRange;
+            dgvActionList.Columns.Insert(0, column);
 
-            cell = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
-            cell.HeaderText = "低值";
-            cell.ReadOnly = false;
-            cell.Maximum = intRange;
+            column = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
+            column.HeaderText = "低值";
+            column.ReadOnly = false;
+            column.Maximum = intRange;
             // Inserting at index 0 twice puts low before high, which gives the column order that
             // every handler indexes by number.
-            dgvActionList.Columns.Insert(0, cell);
+            dgvActionList.Columns.Insert(0, column);
             dgvActionList.Rows[0].Cells[0].Value = (byte)0;                             // 第一列的值为最小值0
             // Until a high is entered, only the high cell accepts input; display and formula are
             // locked here. Rows lock and open their own display and formula cells, so the

@@ -25,7 +25,7 @@ namespace Personality_Builder_X64
         /// The table being edited. It is set on list selection and shared by every grid and channel
         /// handler.
         /// </summary>
-        public CFPalette m_macCur;
+        public CFPalette m_palCur;
         /// <summary>
         /// All tables, in the same order as the lbPalette items; each table's m_iIndex is its
         /// position here.
@@ -46,13 +46,13 @@ namespace Personality_Builder_X64
         /// When false, lbPalette_SelectedIndexChanged does nothing; it is cleared only while the
         /// name editor rewrites a list item.
         /// </summary>
-        bool m_blbMacro;
+        bool m_blbPalette;
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button btnSwop;
         private System.Windows.Forms.DataGridViewTextBoxColumn colPalName;
         private System.Windows.Forms.Button btnRemoveDMXNO;
-        private System.Windows.Forms.TextBox tbMacroName;
+        private System.Windows.Forms.TextBox tbPaletteName;
         private System.Windows.Forms.Button btnAddDMXNO;
         private System.Windows.Forms.ListBox lbDMXNO;
         private System.Windows.Forms.ImageList imageList1;
@@ -74,7 +74,7 @@ namespace Personality_Builder_X64
             m_arpalList = new System.Collections.ArrayList();
             m_arsDMX = new System.Collections.ArrayList();
             m_arbyDMXList = new System.Collections.ArrayList();
-            m_blbMacro = true;
+            m_blbPalette = true;
 
             // Rows[0] is the grid's new-row placeholder, the only row at this point.
             dgvActionList.Rows[0].Height = 35;
@@ -82,29 +82,29 @@ namespace Personality_Builder_X64
             // Inserted at index 0 ahead of the designer's Name column, giving the layout every
             // handler assumes: 0 number, 1 name, 2 onward channels. The column is read-only; rows
             // unlock their own cells.
-            DataGridViewNumericUpDownColumn cell = new DataGridViewNumericUpDownColumn();
-            cell.HeaderText = "NO.";
-            cell.ReadOnly = true;
-            cell.Maximum = 255;
-            dgvActionList.Columns.Insert(0, cell);
+            DataGridViewNumericUpDownColumn column = new DataGridViewNumericUpDownColumn();
+            column.HeaderText = "NO.";
+            column.ReadOnly = true;
+            column.Maximum = 255;
+            dgvActionList.Columns.Insert(0, column);
         }
         
 
         private void lbPalette_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // The flag is false only while tbMacroName_TextChanged replaces a list item, so that
+            // The flag is false only while tbPaletteName_TextChanged replaces a list item, so that
             // change never reloads the grid.
-            if (m_blbMacro)
+            if (m_blbPalette)
             {
                 if (lbPalette.SelectedIndex >= 0)
                 {
-                    m_macCur = (CFPalette)m_arpalList[lbPalette.SelectedIndex];
+                    m_palCur = (CFPalette)m_arpalList[lbPalette.SelectedIndex];
 
                     // The editing controls start disabled and are enabled once, on the first
                     // selection.
-                    if (tbMacroName.Enabled == false)
+                    if (tbPaletteName.Enabled == false)
                     {
-                        tbMacroName.Enabled = true;
+                        tbPaletteName.Enabled = true;
                         lbDMXNO.Enabled = true;
                         btnAddDMXNO.Enabled = true;
                         btnRemoveDMXNO.Enabled = true;
@@ -113,7 +113,7 @@ namespace Personality_Builder_X64
 
                         btnDelAction.Enabled = true;
                     }
-                    tbMacroName.Text = m_macCur.m_sName;
+                    tbPaletteName.Text = m_palCur.m_sName;
                     // fnSetDMXList must run first, because it rebuilds the columns that the rows
                     // added next are filled into.
                     fnSetDMXList();
@@ -121,8 +121,8 @@ namespace Personality_Builder_X64
                 }
                 else
                 {
-                    tbMacroName.Enabled = false;
-                    tbMacroName.Text = "";
+                    tbPaletteName.Enabled = false;
+                    tbPaletteName.Text = "";
                     lbDMXNO.Enabled = false;
                     lbDMXNO.Items.Clear();
 
@@ -155,9 +155,9 @@ namespace Personality_Builder_X64
                 byCH = (byte)m_arbyDMX[i];
                 bAdd = true;
 
-                for(int j=0;j<m_macCur.m_arDMX.Count;j++)
+                for(int j=0;j<m_palCur.m_arDMX.Count;j++)
                 {
-                    byPal = (byte)m_macCur.m_arDMX[j];
+                    byPal = (byte)m_palCur.m_arDMX[j];
                     if(byCH == byPal)
                     {
                         bAdd = false;
@@ -180,9 +180,9 @@ namespace Personality_Builder_X64
             // the matching fixture index, so m_arsDMX[j] is the channel's name. A channel absent
             // from the fixture gets a red header starting "Not Found", which the remove and swap
             // handlers check for.
-            for(int i=0;i<m_macCur.m_arDMX.Count;i++)
+            for(int i=0;i<m_palCur.m_arDMX.Count;i++)
             {
-                byCH = (byte)m_macCur.m_arDMX[i];
+                byCH = (byte)m_palCur.m_arDMX[i];
                 bAdd = true;
 
                 int j;
@@ -196,22 +196,22 @@ namespace Personality_Builder_X64
                     }
                 }
 
-                DataGridViewNumericUpDownColumn cell = new DataGridViewNumericUpDownColumn();
+                DataGridViewNumericUpDownColumn column = new DataGridViewNumericUpDownColumn();
                 if (bAdd)
                 {
-                    cell.HeaderText = "Not Found : " + byCH.ToString();
-                    cell.DefaultCellStyle.BackColor = System.Drawing.Color.Red;
-                    cell.DefaultCellStyle.ForeColor = System.Drawing.Color.White;
+                    column.HeaderText = "Not Found : " + byCH.ToString();
+                    column.DefaultCellStyle.BackColor = System.Drawing.Color.Red;
+                    column.DefaultCellStyle.ForeColor = System.Drawing.Color.White;
                 }
                 else
                 {
-                    cell.HeaderText = byCH + ":" + (string)m_arsDMX[j];
+                    column.HeaderText = byCH + ":" + (string)m_arsDMX[j];
                 }
                 // Columns are created read-only; fnSetDataGridViewCellEnable unlocks the cells of
                 // each loaded row.
-                cell.ReadOnly = true;
-                cell.Maximum = 255;
-                dgvActionList.Columns.Add(cell);
+                column.ReadOnly = true;
+                column.Maximum = 255;
+                dgvActionList.Columns.Add(column);
             }
             #endregion
         }
@@ -221,16 +221,16 @@ namespace Personality_Builder_X64
         {
             // Rebuilds rows from the table's parallel lists. The value of row i, channel j is
             // m_arVal[i * Num + j]; with 3 channels, row 1 channel 2 reads index 5.
-            int Num = m_macCur.m_arDMX.Count;
-            for (int i = 0; i < m_macCur.m_arPal.Count; i++)
+            int Num = m_palCur.m_arDMX.Count;
+            for (int i = 0; i < m_palCur.m_arPal.Count; i++)
             {
-                object[] obj = new object[m_macCur.m_arDMX.Count + 2];
-                obj[0] = (byte)m_macCur.m_arPal[i];
-                obj[1] = (string)m_macCur.m_arName[i];
+                object[] obj = new object[m_palCur.m_arDMX.Count + 2];
+                obj[0] = (byte)m_palCur.m_arPal[i];
+                obj[1] = (string)m_palCur.m_arName[i];
                 byte btVal;
                 for (int j = 0; j < Num; j++)
                 {
-                    btVal = (byte)m_macCur.m_arVal[i * Num + j];
+                    btVal = (byte)m_palCur.m_arVal[i * Num + j];
                     obj[j + 2] = btVal;
                 }
                 dgvActionList.Rows.Add(obj);
@@ -245,7 +245,7 @@ namespace Personality_Builder_X64
 
             // With no channels the number and name columns are locked, so rows can be entered only
             // after at least one channel is assigned.
-            if (m_macCur.m_arDMX.Count == 0)
+            if (m_palCur.m_arDMX.Count == 0)
             {
                 dgvActionList.Columns[0].ReadOnly = true;
                 dgvActionList.Columns[1].ReadOnly = true;
@@ -266,9 +266,9 @@ namespace Personality_Builder_X64
                 // position.
                 lbDMXNO.SelectedIndex = -1;
                 byte byCH = (byte)m_arbyDMXList[index];
-                m_macCur.m_arDMX.Add(byCH);
+                m_palCur.m_arDMX.Add(byCH);
 
-                DataGridViewNumericUpDownColumn newCell = new DataGridViewNumericUpDownColumn();
+                DataGridViewNumericUpDownColumn newColumn = new DataGridViewNumericUpDownColumn();
                 string sTem = "";
                 // Looks up the channel's name. The last matching fixture entry wins, and sTem
                 // stays empty if none matches.
@@ -283,14 +283,14 @@ namespace Personality_Builder_X64
                 m_arbyDMXList.RemoveAt(index);
                 lbDMXNO.Items.RemoveAt(index);
 
-                newCell.HeaderText = byCH.ToString() + ":" + sTem;
-                newCell.Maximum = 255;
-                newCell.ReadOnly = true;
+                newColumn.HeaderText = byCH.ToString() + ":" + sTem;
+                newColumn.Maximum = 255;
+                newColumn.ReadOnly = true;
 
                 // Mono leaves the placeholder out of a new column while the current cell is in it,
                 // as it is after a typed row, so the current cell is let go first.
                 dgvActionList.CurrentCell = null;
-                dgvActionList.Columns.Add(newCell);
+                dgvActionList.Columns.Add(newColumn);
                 // As when a table with channels is selected, the number and name columns open
                 // (a locked column keeps its cells locked under Mono).
                 dgvActionList.Columns[0].ReadOnly = false;
@@ -306,16 +306,16 @@ namespace Personality_Builder_X64
                         dgvActionList.Rows[j].Cells[0].ReadOnly = false;
                     if (dgvActionList.Rows[j].Cells[0].Value == null)
                     {
-                        if (dgvActionList.Rows[j].Cells[m_macCur.m_arDMX.Count + 1].Value != null)
+                        if (dgvActionList.Rows[j].Cells[m_palCur.m_arDMX.Count + 1].Value != null)
                         {
-                            dgvActionList.Rows[j].Cells[m_macCur.m_arDMX.Count + 1].Value = null;
+                            dgvActionList.Rows[j].Cells[m_palCur.m_arDMX.Count + 1].Value = null;
                         }
-                        dgvActionList.Rows[j].Cells[m_macCur.m_arDMX.Count + 1].ReadOnly = true;
+                        dgvActionList.Rows[j].Cells[m_palCur.m_arDMX.Count + 1].ReadOnly = true;
                     }
                     else
                     {
-                        dgvActionList.Rows[j].Cells[m_macCur.m_arDMX.Count + 1].ReadOnly = false;
-                        dgvActionList.Rows[j].Cells[m_macCur.m_arDMX.Count + 1].Value = (byte)0;
+                        dgvActionList.Rows[j].Cells[m_palCur.m_arDMX.Count + 1].ReadOnly = false;
+                        dgvActionList.Rows[j].Cells[m_palCur.m_arDMX.Count + 1].Value = (byte)0;
                     }
                 }
                 // Rebuilds m_arVal at the new width, so each numbered row now holds one more
@@ -331,16 +331,16 @@ namespace Personality_Builder_X64
         /// </summary>
         void fnWriteDMXPro()
         {
-            m_macCur.m_arVal.Clear();
+            m_palCur.m_arVal.Clear();
             byte btVal;
             for (int i = 0; i < dgvActionList.Rows.Count; i++)
             {
                 if (dgvActionList.Rows[i].Cells[0].Value != null)
                 {
-                    for (int j = 0; j < m_macCur.m_arDMX.Count; j++)
+                    for (int j = 0; j < m_palCur.m_arDMX.Count; j++)
                     {
                         btVal = byte.Parse(dgvActionList.Rows[i].Cells[j + 2].Value.ToString());
-                        m_macCur.m_arVal.Add(btVal);
+                        m_palCur.m_arVal.Add(btVal);
                     }
                 }
             }
@@ -358,7 +358,7 @@ namespace Personality_Builder_X64
                 // is the channel's place in m_arDMX.
                 if (indexColumn > 1)
                 {
-                    byVal = (byte)m_macCur.m_arDMX[indexColumn - 2];
+                    byVal = (byte)m_palCur.m_arDMX[indexColumn - 2];
 
                     // A Not Found channel is not part of the fixture, so it is dropped instead of
                     // returned to the list. Known channels go to the end of the list, not back to
@@ -378,20 +378,20 @@ namespace Personality_Builder_X64
                     }
                     dgvActionList.Columns.RemoveAt(indexColumn);
 
-                    m_macCur.m_arDMX.RemoveAt(indexColumn - 2);
+                    m_palCur.m_arDMX.RemoveAt(indexColumn - 2);
 
                     // Values are cleared and rebuilt from the remaining columns so the row width
                     // matches the new channel count.
-                    m_macCur.m_arVal.Clear();
+                    m_palCur.m_arVal.Clear();
 
                     // With no channels left all rows go, with their numbers and names. Rows[0] is
                     // then the placeholder, whose number and name cells are locked as in
                     // fnSetDataGridViewCellEnable.
-                    if (m_macCur.m_arDMX.Count == 0)
+                    if (m_palCur.m_arDMX.Count == 0)
                     {
                         dgvActionList.Rows.Clear();
-                        m_macCur.m_arPal.Clear();
-                        m_macCur.m_arName.Clear();
+                        m_palCur.m_arPal.Clear();
+                        m_palCur.m_arName.Clear();
                         dgvActionList.Rows[0].Cells[0].ReadOnly = true;
                         dgvActionList.Rows[0].Cells[1].ReadOnly = true;
                         return;
@@ -430,7 +430,7 @@ namespace Personality_Builder_X64
 
                     if (indexColumn > 0)
                     {
-                        byOldVal = (byte)m_macCur.m_arDMX[indexColumn - 2];
+                        byOldVal = (byte)m_palCur.m_arDMX[indexColumn - 2];
 
                         // A Not Found column loses its red background and white text, and its old
                         // channel is dropped. Any other old channel is appended to the list, which
@@ -461,7 +461,7 @@ namespace Personality_Builder_X64
 
                     // The new channel takes the old one's place in m_arDMX, keeping the column
                     // order.
-                    m_macCur.m_arDMX[indexColumn - 2] = byVal;
+                    m_palCur.m_arDMX[indexColumn - 2] = byVal;
 
 
                     string sTem = "";
@@ -531,14 +531,14 @@ namespace Personality_Builder_X64
 
                     // Grid rows match m_arPal by index. A row past its end is newly entered and
                     // gets a number and an empty name appended.
-                    if (e.RowIndex < m_macCur.m_arPal.Count)
+                    if (e.RowIndex < m_palCur.m_arPal.Count)
                     {
-                        m_macCur.m_arPal[e.RowIndex] = byte.Parse(dgvActionList.Rows[e.RowIndex].Cells[0].Value.ToString());
+                        m_palCur.m_arPal[e.RowIndex] = byte.Parse(dgvActionList.Rows[e.RowIndex].Cells[0].Value.ToString());
                     }
                     else
                     {
-                        m_macCur.m_arPal.Add(byte.Parse(dgvActionList.Rows[e.RowIndex].Cells[0].Value.ToString()));
-                        m_macCur.m_arName.Add("");
+                        m_palCur.m_arPal.Add(byte.Parse(dgvActionList.Rows[e.RowIndex].Cells[0].Value.ToString()));
+                        m_palCur.m_arName.Add("");
                     }
 
                     fnWriteDMXPro();
@@ -577,14 +577,14 @@ namespace Personality_Builder_X64
 
                 // Insert then remove replaces the entry at RowIndex, so the row must already have
                 // a name entry; entering a number adds one.
-                m_macCur.m_arName.Insert(e.RowIndex, sTem);
-                m_macCur.m_arName.RemoveAt(e.RowIndex + 1);
+                m_palCur.m_arName.Insert(e.RowIndex, sTem);
+                m_palCur.m_arName.RemoveAt(e.RowIndex + 1);
             }
             else
             {
                 // Channel column: writes the parsed byte straight into m_arVal at row * channel
                 // count + column - 2. With 3 channels, row 1 column 4 is index 5.
-                m_macCur.m_arVal[(e.RowIndex * m_macCur.m_arDMX.Count) + e.ColumnIndex - 2] = (byte)(byte.Parse(dgvActionList.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString()));
+                m_palCur.m_arVal[(e.RowIndex * m_palCur.m_arDMX.Count) + e.ColumnIndex - 2] = (byte)(byte.Parse(dgvActionList.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString()));
             }
         }
 
@@ -599,8 +599,8 @@ namespace Personality_Builder_X64
                 {
                     dgvActionList.Rows.RemoveAt(rowIndex);
 
-                    m_macCur.m_arPal.RemoveAt(rowIndex);
-                    m_macCur.m_arName.RemoveAt(rowIndex);
+                    m_palCur.m_arPal.RemoveAt(rowIndex);
+                    m_palCur.m_arName.RemoveAt(rowIndex);
                     // The grid row is already gone, so rebuilding m_arVal drops its values.
                     fnWriteDMXPro();
                 }
@@ -642,73 +642,73 @@ namespace Personality_Builder_X64
                 // to match.
                 for (int i = removeIndex; i < m_arpalList.Count; i++)
                 {
-                    CFPalette Macro = (CFPalette)m_arpalList[i];
-                    Macro.m_iIndex = i;
-                    m_arpalList[i] = Macro;
+                    CFPalette palette = (CFPalette)m_arpalList[i];
+                    palette.m_iIndex = i;
+                    m_arpalList[i] = palette;
                 }
             }
         }
 
-        private void tbMacroName_TextChanged(object sender, EventArgs e)
+        private void tbPaletteName_TextChanged(object sender, EventArgs e)
         {
             int iSize = 0;
 
             // The index check skips a table whose position is past the list box's end.
-            if (m_macCur.m_iIndex < lbPalette.Items.Count)
+            if (m_palCur.m_iIndex < lbPalette.Items.Count)
             {
                 // Setting Text inside this handler raises TextChanged again, so the nested call
                 // runs on the cleaned or shortened text. The same 32-unit rule as the grid's name
                 // column applies.
-                if (tbMacroName.Text.Contains(";") || tbMacroName.Text.Contains("\"") || tbMacroName.Text.Contains("'"))
+                if (tbPaletteName.Text.Contains(";") || tbPaletteName.Text.Contains("\"") || tbPaletteName.Text.Contains("'"))
                 {
-                    tbMacroName.Text = tbMacroName.Text.Replace(';', '_');
-                    tbMacroName.Text = tbMacroName.Text.Replace('"', '_');
-                    tbMacroName.Text = tbMacroName.Text.Replace('\'', '_');
+                    tbPaletteName.Text = tbPaletteName.Text.Replace(';', '_');
+                    tbPaletteName.Text = tbPaletteName.Text.Replace('"', '_');
+                    tbPaletteName.Text = tbPaletteName.Text.Replace('\'', '_');
                 }
-                for (int i = 0; i < tbMacroName.Text.Length; i++)
+                for (int i = 0; i < tbPaletteName.Text.Length; i++)
                 {
-                    if (tbMacroName.Text[i] > 255)
+                    if (tbPaletteName.Text[i] > 255)
                         iSize += 2;
                     else
                         iSize++;
                     if (iSize > 32)
                     {
-                        tbMacroName.Text = tbMacroName.Text.Substring(0, i);
+                        tbPaletteName.Text = tbPaletteName.Text.Substring(0, i);
                         MessageBox.Show("String length must be less then 32");
                         break;
                     }
                 }
 
-                m_macCur.m_sName = tbMacroName.Text;
+                m_palCur.m_sName = tbPaletteName.Text;
                 // The flag stops lbPalette_SelectedIndexChanged from reloading the table while its
                 // list item text is replaced.
-                m_blbMacro = false;
-                lbPalette.Items[m_macCur.m_iIndex] = m_macCur.m_sName;
-                m_blbMacro = true;
+                m_blbPalette = false;
+                lbPalette.Items[m_palCur.m_iIndex] = m_palCur.m_sName;
+                m_blbPalette = true;
 
                 // Assigning Text moves the caret to the start, so it is put back at the end and
                 // typing can continue.
-                tbMacroName.SelectionStart = tbMacroName.Text.Length;
+                tbPaletteName.SelectionStart = tbPaletteName.Text.Length;
 
                 // Updates the entry in m_arpalList as well, found at the table's m_iIndex.
-                CFPalette Macro = (CFPalette)m_arpalList[m_macCur.m_iIndex];
-                Macro.m_sName = m_macCur.m_sName;
-                m_arpalList[m_macCur.m_iIndex] = Macro;
+                CFPalette palette = (CFPalette)m_arpalList[m_palCur.m_iIndex];
+                palette.m_sName = m_palCur.m_sName;
+                m_arpalList[m_palCur.m_iIndex] = palette;
             }
         }
 
 
         /// <summary>
         /// Empties the table list and the editor, leaving only the number and name columns.
-        /// m_macCur must be set, since its m_iIndex is reset here.
+        /// m_palCur must be set, since its m_iIndex is reset here.
         /// </summary>
         public void fnClearAll()
         {
             m_arpalList.Clear();
-            m_macCur.m_iIndex = 0;
+            m_palCur.m_iIndex = 0;
             lbPalette.Items.Clear();
             lbDMXNO.Items.Clear();
-            tbMacroName.Text = "";
+            tbPaletteName.Text = "";
             dgvActionList.Rows.Clear();
             if (dgvActionList.Columns.Count > 2)
             {
@@ -756,7 +756,7 @@ namespace Personality_Builder_X64
             this.label4 = new System.Windows.Forms.Label();
             this.label2 = new System.Windows.Forms.Label();
             this.btnRemoveDMXNO = new System.Windows.Forms.Button();
-            this.tbMacroName = new System.Windows.Forms.TextBox();
+            this.tbPaletteName = new System.Windows.Forms.TextBox();
             this.btnAddDMXNO = new System.Windows.Forms.Button();
             this.lbDMXNO = new System.Windows.Forms.ListBox();
             this.label3 = new System.Windows.Forms.Label();
@@ -793,7 +793,7 @@ namespace Personality_Builder_X64
             this.groupBox1.Controls.Add(this.label4);
             this.groupBox1.Controls.Add(this.label2);
             this.groupBox1.Controls.Add(this.btnRemoveDMXNO);
-            this.groupBox1.Controls.Add(this.tbMacroName);
+            this.groupBox1.Controls.Add(this.tbPaletteName);
             this.groupBox1.Controls.Add(this.btnAddDMXNO);
             this.groupBox1.Controls.Add(this.lbDMXNO);
             this.groupBox1.Controls.Add(this.label3);
@@ -871,14 +871,14 @@ namespace Personality_Builder_X64
             this.btnRemoveDMXNO.UseVisualStyleBackColor = true;
             this.btnRemoveDMXNO.Click += new System.EventHandler(this.btnRemoveDMXNO_Click);
             // 
-            // tbMacroName
+            // tbPaletteName
             // 
-            this.tbMacroName.Enabled = false;
-            this.tbMacroName.Location = new System.Drawing.Point(154, 26);
-            this.tbMacroName.Name = "tbMacroName";
-            this.tbMacroName.Size = new System.Drawing.Size(139, 21);
-            this.tbMacroName.TabIndex = 72;
-            this.tbMacroName.TextChanged += new System.EventHandler(this.tbMacroName_TextChanged);
+            this.tbPaletteName.Enabled = false;
+            this.tbPaletteName.Location = new System.Drawing.Point(154, 26);
+            this.tbPaletteName.Name = "tbPaletteName";
+            this.tbPaletteName.Size = new System.Drawing.Size(139, 21);
+            this.tbPaletteName.TabIndex = 72;
+            this.tbPaletteName.TextChanged += new System.EventHandler(this.tbPaletteName_TextChanged);
             // 
             // btnAddDMXNO
             // 

@@ -207,7 +207,7 @@ namespace Personality.Tests
                 Ui.OnModal(palette =>
                 {
                     Ui.Click(palette, "btnNew");
-                    Ui.Get<TextBox>(palette, "tbMacroName").Text = "Colors";
+                    Ui.Get<TextBox>(palette, "tbPaletteName").Text = "Colors";
                     Ui.Get<ListBox>(palette, "lbDMXNO").SelectedIndex = 4;
                     Ui.Click(palette, "btnAddDMXNO");
                     DataGridView grid = Ui.Get<DataGridView>(palette, "dgvActionList");

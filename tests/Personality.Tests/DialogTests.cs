@@ -83,7 +83,7 @@ namespace Personality.Tests
                 dialog.fnAddPTable(loaded);
                 Ui.Click(dialog, "btnNew");
                 CFPalette table = (CFPalette)dialog.m_arpalList[1];
-                Ui.Get<TextBox>(dialog, "tbMacroName").Text = "Colors;";
+                Ui.Get<TextBox>(dialog, "tbPaletteName").Text = "Colors;";
                 Assert.Equal("Colors_", table.m_sName);
                 ListBox free = Ui.Get<ListBox>(dialog, "lbDMXNO");
                 free.SelectedIndex = 1;

@@ -56,25 +56,25 @@ namespace Personality.Tests
                     grid.CurrentCell = grid.Rows[0].Cells[3];
                     free.SelectedIndex = 0;
                     Ui.Click(dialog, "btnSwop");
-                    Assert.Equal(new object[] { (byte)2, (byte)1 }, dialog.m_macCur.m_arDMX.ToArray());
+                    Assert.Equal(new object[] { (byte)2, (byte)1 }, dialog.m_palCur.m_arDMX.ToArray());
                     Assert.Equal("1:DIMMER", grid.Columns[3].HeaderText);
                     Assert.Empty(free.Items);
 
                     grid.CurrentCell = grid.Rows[0].Cells[2];
                     Ui.Click(dialog, "btnRemoveDMXNO");
-                    Assert.Equal(new object[] { (byte)1 }, dialog.m_macCur.m_arDMX.ToArray());
+                    Assert.Equal(new object[] { (byte)1 }, dialog.m_palCur.m_arDMX.ToArray());
                     Assert.Equal(new object[] { "2:Iris" }, new ArrayList(free.Items).ToArray());
-                    Assert.Equal(new object[] { (byte)90 }, dialog.m_macCur.m_arVal.ToArray());
+                    Assert.Equal(new object[] { (byte)90 }, dialog.m_palCur.m_arVal.ToArray());
 
                     Ui.Edit(grid, 1, 0, 7);
                     Ui.Edit(grid, 1, 2, 33);
                     Ui.OnModal(box => Ui.Press(box, "OK"));
                     Ui.Edit(grid, 1, 1, "Red;\"Blue'" + new string('x', 30));
-                    Assert.Equal("Red__Blue_" + new string('x', 22), dialog.m_macCur.m_arName[1]);
+                    Assert.Equal("Red__Blue_" + new string('x', 22), dialog.m_palCur.m_arName[1]);
                     grid.CurrentCell = grid.Rows[0].Cells[1];
                     Ui.Click(dialog, "btnDelAction");
-                    Assert.Equal(new object[] { (byte)7 }, dialog.m_macCur.m_arPal.ToArray());
-                    Assert.Equal(new object[] { (byte)33 }, dialog.m_macCur.m_arVal.ToArray());
+                    Assert.Equal(new object[] { (byte)7 }, dialog.m_palCur.m_arPal.ToArray());
+                    Assert.Equal(new object[] { (byte)33 }, dialog.m_palCur.m_arVal.ToArray());
 
                     // Removing the last channel takes the rows with it, also once a channel is
                     // back and the table is picked again.
@@ -84,7 +84,7 @@ namespace Personality.Tests
                     Ui.Click(dialog, "btnAddDMXNO");
                     dialog.lbPalette.SelectedIndex = 1;
                     dialog.lbPalette.SelectedIndex = 0;
-                    Assert.Empty(dialog.m_macCur.m_arPal);
+                    Assert.Empty(dialog.m_palCur.m_arPal);
                     Assert.Equal(1, grid.Rows.Count);
 
                     Ui.Click(dialog, "btnDelete");
@@ -105,7 +105,7 @@ namespace Personality.Tests
                     free.SelectedIndex = 1;
                     Ui.Click(dialog, "btnAddDMXNO");
                     Ui.Edit(grid, 0, 0, 3);
-                    Assert.Equal(new object[] { (byte)3 }, dialog.m_macCur.m_arPal.ToArray());
+                    Assert.Equal(new object[] { (byte)3 }, dialog.m_palCur.m_arPal.ToArray());
 
                     // An edit begun in the placeholder's number cell and ended by a click adds a
                     // row only once something is typed, and the click lands where it is aimed.
@@ -118,10 +118,10 @@ namespace Personality.Tests
                     grid.BeginEdit(true);
                     grid.EditingControl.Text = "4";
                     Ui.ClickCell(grid, 0, 1);
-                    Assert.Equal(new object[] { (byte)3, (byte)4 }, dialog.m_macCur.m_arPal.ToArray());
+                    Assert.Equal(new object[] { (byte)3, (byte)4 }, dialog.m_palCur.m_arPal.ToArray());
 
                     Ui.Edit(grid, 0, 0, 5);
-                    Assert.Equal(new object[] { (byte)5, (byte)4 }, dialog.m_macCur.m_arPal.ToArray());
+                    Assert.Equal(new object[] { (byte)5, (byte)4 }, dialog.m_palCur.m_arPal.ToArray());
 
                     // 7 typed, then the Up key three times.
                     grid.CurrentCell = grid.Rows[0].Cells[2];
@@ -131,7 +131,7 @@ namespace Personality.Tests
                     for (int i = 0; i < 3; i++)
                         editor.UpButton();
                     grid.EndEdit();
-                    Assert.Equal(new object[] { (byte)10, (byte)0 }, dialog.m_macCur.m_arVal.ToArray());
+                    Assert.Equal(new object[] { (byte)10, (byte)0 }, dialog.m_palCur.m_arVal.ToArray());
                 });
         }
 
@@ -151,7 +151,7 @@ namespace Personality.Tests
                     Assert.False(grid.Rows[0].Cells[3].ReadOnly);
                     Assert.Null(grid.Rows[1].Cells[3].Value);
                     Assert.True(grid.Rows[1].Cells[3].ReadOnly);
-                    Assert.Equal(new object[] { (byte)0, (byte)0 }, dialog.m_macCur.m_arVal.ToArray());
+                    Assert.Equal(new object[] { (byte)0, (byte)0 }, dialog.m_palCur.m_arVal.ToArray());
                 });
         }
     }
