@@ -1,15 +1,8 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Printing;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using System.Drawing.Drawing2D;
-using System.Media;
-using System.Runtime.ExceptionServices;
 
 namespace PersonalityEditor
 {
@@ -58,7 +51,6 @@ namespace PersonalityEditor
 
         public PaletteEdit()
         {
-            int num = 255;
             try
             {
                 this.InitializeComponent();
@@ -68,11 +60,11 @@ namespace PersonalityEditor
                 this.m_arbyDMXList = new ArrayList();
                 this.m_blbPalette = true;
                 this.dgvActionList.Rows[0].Height = 35;
-                DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn dataGridViewNumericUpDownColumn = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
-                dataGridViewNumericUpDownColumn.HeaderText = "素材编号";
-                dataGridViewNumericUpDownColumn.ReadOnly = true;
-                dataGridViewNumericUpDownColumn.Maximum = num;
-                this.dgvActionList.Columns.Insert(0, dataGridViewNumericUpDownColumn);
+                DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn column = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
+                column.HeaderText = "素材编号";
+                column.ReadOnly = true;
+                column.Maximum = 255;
+                this.dgvActionList.Columns.Insert(0, column);
             }
             catch
             {
@@ -276,24 +268,23 @@ namespace PersonalityEditor
 
         private void fnWriteDMXPro()
         {
-            CFPalette curCPalette = this.m_palCur;
-            if (curCPalette != null)
+            if (this.m_palCur != null)
             {
-                curCPalette.m_arVal.Clear();
+                this.m_palCur.m_arVal.Clear();
                 int i = 0;
                 if (0 < this.dgvActionList.Rows.Count)
                 {
                     do
                     {
-                        if ((this.dgvActionList.Rows[i].Cells[0].Value != null))
+                        if (this.dgvActionList.Rows[i].Cells[0].Value != null)
                         {
                             int j = 0;
                             if (0 < this.m_palCur.m_arDMX.Count)
                             {
                                 do
                                 {
-                                    byte b = byte.Parse(this.dgvActionList.Rows[i].Cells[j + 2].Value.ToString());
-                                    this.m_palCur.m_arVal.Add(b);
+                                    byte value = byte.Parse(this.dgvActionList.Rows[i].Cells[j + 2].Value.ToString());
+                                    this.m_palCur.m_arVal.Add(value);
                                     j = j + 1;
                                 }
                                 while (j < this.m_palCur.m_arDMX.Count);
@@ -308,7 +299,7 @@ namespace PersonalityEditor
 
         private void PaletteEdit_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if ((e.CloseReason == CloseReason.UserClosing))
+            if (e.CloseReason == CloseReason.UserClosing)
             {
                 e.Cancel = true;
                 this.Hide();
@@ -332,7 +323,7 @@ namespace PersonalityEditor
 
         private void btnDelete_Click(object sender, EventArgs e)
         {
-            if ((this.lbPalette.SelectedIndex >= 0))
+            if (this.lbPalette.SelectedIndex >= 0)
             {
                 int index = this.lbPalette.SelectedIndex;
                 this.lbPalette.SelectedIndex = -1;
@@ -353,9 +344,9 @@ namespace PersonalityEditor
 
         private void lbPalette_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if ((this.m_blbPalette))
+            if (this.m_blbPalette)
             {
-                if ((this.lbPalette.SelectedIndex >= 0))
+                if (this.lbPalette.SelectedIndex >= 0)
                 {
                     this.m_palCur = (CFPalette)this.m_arpalList[this.lbPalette.SelectedIndex];
                     if (!(this.tbPaletteName.Enabled))
@@ -399,31 +390,30 @@ namespace PersonalityEditor
 
         private void fnSetDataGridViewCellEnable()
         {
-            CFPalette curCPalette = this.m_palCur;
-            if (curCPalette != null)
+            if (this.m_palCur != null)
             {
-                int count = curCPalette.m_arDMX.Count;
+                int count = this.m_palCur.m_arDMX.Count;
                 int i = 0;
                 if (0 < this.m_palCur.m_arPal.Count)
                 {
-                    int num = 0;
+                    int offset = 0;
                     do
                     {
-                        object[] array = new object[this.m_palCur.m_arDMX.Count + 2];
-                        array[0] = (byte)this.m_palCur.m_arPal[i];
-                        array[1] = (string)this.m_palCur.m_arName[i];
+                        object[] row = new object[this.m_palCur.m_arDMX.Count + 2];
+                        row[0] = (byte)this.m_palCur.m_arPal[i];
+                        row[1] = (string)this.m_palCur.m_arName[i];
                         int j = 0;
                         if (0 < count)
                         {
                             do
                             {
-                                byte b = (byte)this.m_palCur.m_arVal[num + j];
-                                array[j + 2] = b;
+                                byte value = (byte)this.m_palCur.m_arVal[offset + j];
+                                row[j + 2] = value;
                                 j = j + 1;
                             }
                             while (j < count);
                         }
-                        this.dgvActionList.Rows.Add(array);
+                        this.dgvActionList.Rows.Add(row);
                         int k = 0;
                         if (0 < this.dgvActionList.Columns.Count)
                         {
@@ -435,11 +425,11 @@ namespace PersonalityEditor
                             while (k < this.dgvActionList.Columns.Count);
                         }
                         i = i + 1;
-                        num = count + num;
+                        offset = count + offset;
                     }
                     while (i < this.m_palCur.m_arPal.Count);
                 }
-                if ((this.m_palCur.m_arDMX.Count == 0))
+                if (this.m_palCur.m_arDMX.Count == 0)
                 {
                     this.dgvActionList.Columns[0].ReadOnly = true;
                     this.dgvActionList.Columns[1].ReadOnly = true;
@@ -456,24 +446,24 @@ namespace PersonalityEditor
         {
             this.m_arbyDMXList.Clear();
             this.lbDMXNO.Items.Clear();
-            if ((this.m_palCur != null))
+            if (this.m_palCur != null)
             {
                 if (0 < this.m_arbyDMX.Count)
                 {
                     int i = 0;
-                    byte b;
+                    byte fixtureChannel;
                     do
                     {
-                        b = (byte)this.m_arbyDMX[i];
+                        fixtureChannel = (byte)this.m_arbyDMX[i];
                         bool used = false;
                         int j = 0;
                         if (0 < this.m_palCur.m_arDMX.Count)
                         {
-                            byte b2;
+                            byte tableChannel;
                             do
                             {
-                                b2 = (byte)this.m_palCur.m_arDMX[j];
-                                if ((b == b2))
+                                tableChannel = (byte)this.m_palCur.m_arDMX[j];
+                                if (fixtureChannel == tableChannel)
                                 {
                                     used = true;
                                     break;
@@ -484,9 +474,8 @@ namespace PersonalityEditor
                         }
                         if (!used)
                         {
-                            byte b3 = b;
-                            this.lbDMXNO.Items.Add(b3 + ":" + this.m_arsDMX[i]);
-                            this.m_arbyDMXList.Add(b);
+                            this.lbDMXNO.Items.Add(fixtureChannel + ":" + this.m_arsDMX[i]);
+                            this.m_arbyDMXList.Add(fixtureChannel);
                         }
                         i = i + 1;
                     }
@@ -501,56 +490,56 @@ namespace PersonalityEditor
                     }
                     while (2 < this.dgvActionList.Columns.Count);
                 }
-                int num = 0;
+                int index = 0;
                 if (0 < this.m_palCur.m_arDMX.Count)
                 {
                     do
                     {
-                        byte b2 = (byte)this.m_palCur.m_arDMX[num];
-                        bool flag = true;
+                        byte tableChannel = (byte)this.m_palCur.m_arDMX[index];
+                        bool notFound = true;
                         int j = 0;
                         if (0 < this.m_arbyDMX.Count)
                         {
-                            byte b;
+                            byte fixtureChannel;
                             do
                             {
-                                b = (byte)this.m_arbyDMX[j];
-                                if ((b2 == b))
+                                fixtureChannel = (byte)this.m_arbyDMX[j];
+                                if (tableChannel == fixtureChannel)
                                 {
-                                    flag = false;
+                                    notFound = false;
                                     break;
                                 }
                                 j = j + 1;
                             }
                             while (j < this.m_arbyDMX.Count);
                         }
-                        DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn dataGridViewNumericUpDownColumn = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
-                        if ((flag))
+                        DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn column = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
+                        if (notFound)
                         {
-                            dataGridViewNumericUpDownColumn.HeaderText = "未找到 : " + b2;
-                            dataGridViewNumericUpDownColumn.DefaultCellStyle.BackColor = Color.Red;
-                            dataGridViewNumericUpDownColumn.DefaultCellStyle.ForeColor = Color.White;
+                            column.HeaderText = "未找到 : " + tableChannel;
+                            column.DefaultCellStyle.BackColor = Color.Red;
+                            column.DefaultCellStyle.ForeColor = Color.White;
                         }
                         else
                         {
-                            dataGridViewNumericUpDownColumn.HeaderText = b2 + ":" + this.m_arsDMX[j];
+                            column.HeaderText = tableChannel + ":" + this.m_arsDMX[j];
                         }
-                        dataGridViewNumericUpDownColumn.ReadOnly = true;
-                        dataGridViewNumericUpDownColumn.Maximum = 255;
-                        this.dgvActionList.Columns.Add(dataGridViewNumericUpDownColumn);
-                        num = num + 1;
+                        column.ReadOnly = true;
+                        column.Maximum = 255;
+                        this.dgvActionList.Columns.Add(column);
+                        index = index + 1;
                     }
-                    while (num < this.m_palCur.m_arDMX.Count);
+                    while (index < this.m_palCur.m_arDMX.Count);
                 }
             }
         }
 
         private void tbPaletteName_TextChanged(object sender, EventArgs e)
         {
-            int num = 0;
-            if ((this.m_palCur != null))
+            int size = 0;
+            if (this.m_palCur != null)
             {
-                if ((this.tbPaletteName.Text.Contains(";") || this.tbPaletteName.Text.Contains("\"") || this.tbPaletteName.Text.Contains("'")))
+                if (this.tbPaletteName.Text.Contains(";") || this.tbPaletteName.Text.Contains("\"") || this.tbPaletteName.Text.Contains("'"))
                 {
                     this.tbPaletteName.Text = this.tbPaletteName.Text.Replace(';', '_');
                     this.tbPaletteName.Text = this.tbPaletteName.Text.Replace('"', '_');
@@ -561,15 +550,15 @@ namespace PersonalityEditor
                 {
                     do
                     {
-                        if ((this.tbPaletteName.Text[i] > 255u))
+                        if (this.tbPaletteName.Text[i] > 255)
                         {
-                            num += 2;
+                            size += 2;
                         }
                         else
                         {
-                            num++;
+                            size++;
                         }
-                        if (num > 32)
+                        if (size > 32)
                         {
                             this.tbPaletteName.Text = this.tbPaletteName.Text.Substring(0, i);
                             MessageBox.Show("字符串长度必须小于 32");
@@ -581,8 +570,7 @@ namespace PersonalityEditor
                 }
                 this.m_palCur.m_sName = this.tbPaletteName.Text;
                 this.m_blbPalette = false;
-                CFPalette curCPalette = this.m_palCur;
-                this.lbPalette.Items[curCPalette.m_iIndex] = curCPalette.m_sName;
+                this.lbPalette.Items[this.m_palCur.m_iIndex] = this.m_palCur.m_sName;
                 this.m_blbPalette = true;
                 this.tbPaletteName.SelectionStart = this.tbPaletteName.Text.Length;
             }
@@ -590,21 +578,20 @@ namespace PersonalityEditor
 
         private void btnAddDMXNO_Click(object sender, EventArgs e)
         {
-            int num = 255;
-            if ((this.m_palCur != null && this.lbDMXNO.SelectedIndex >= 0))
+            if (this.m_palCur != null && this.lbDMXNO.SelectedIndex >= 0)
             {
                 int selectedIndex = this.lbDMXNO.SelectedIndex;
                 this.lbDMXNO.SelectedIndex = -1;
-                byte b = (byte)this.m_arbyDMXList[selectedIndex];
-                this.m_palCur.m_arDMX.Add(b);
-                DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn dataGridViewNumericUpDownColumn = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
+                byte channel = (byte)this.m_arbyDMXList[selectedIndex];
+                this.m_palCur.m_arDMX.Add(channel);
+                DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn column = new DataGridViewNumericUpDownElements.DataGridViewNumericUpDownColumn();
                 string text = "";
                 int i = 0;
                 if (0 < this.m_arbyDMX.Count)
                 {
                     do
                     {
-                        if ((b == (byte)this.m_arbyDMX[i]))
+                        if (channel == (byte)this.m_arbyDMX[i])
                         {
                             text = (string)this.m_arsDMX[i];
                         }
@@ -614,13 +601,12 @@ namespace PersonalityEditor
                 }
                 this.m_arbyDMXList.RemoveAt(selectedIndex);
                 this.lbDMXNO.Items.RemoveAt(selectedIndex);
-                byte b2 = b;
-                dataGridViewNumericUpDownColumn.HeaderText = b2 + ":" + text;
-                dataGridViewNumericUpDownColumn.Maximum = num;
-                dataGridViewNumericUpDownColumn.ReadOnly = true;
+                column.HeaderText = channel + ":" + text;
+                column.Maximum = 255;
+                column.ReadOnly = true;
                 // Mono leaves the placeholder out of a new column while the current cell is in it
                 this.dgvActionList.CurrentCell = null;
-                this.dgvActionList.Columns.Add(dataGridViewNumericUpDownColumn);
+                this.dgvActionList.Columns.Add(column);
                 this.dgvActionList.Columns[0].ReadOnly = false;
                 this.dgvActionList.Columns[1].ReadOnly = false;
                 int j = 0;
@@ -632,9 +618,9 @@ namespace PersonalityEditor
                         {
                             this.dgvActionList.Rows[j].Cells[0].ReadOnly = false;
                         }
-                        if ((this.dgvActionList.Rows[j].Cells[0].Value == null))
+                        if (this.dgvActionList.Rows[j].Cells[0].Value == null)
                         {
-                            if ((this.dgvActionList.Rows[j].Cells[this.m_palCur.m_arDMX.Count + 1].Value != null))
+                            if (this.dgvActionList.Rows[j].Cells[this.m_palCur.m_arDMX.Count + 1].Value != null)
                             {
                                 this.dgvActionList.Rows[j].Cells[this.m_palCur.m_arDMX.Count + 1].Value = null;
                             }
@@ -655,23 +641,23 @@ namespace PersonalityEditor
 
         private void btnRemoveDMXNO_Click(object sender, EventArgs e)
         {
-            if ((this.m_palCur != null && this.dgvActionList.SelectedCells.Count > 0))
+            if (this.m_palCur != null && this.dgvActionList.SelectedCells.Count > 0)
             {
                 int columnIndex = this.dgvActionList.SelectedCells[0].ColumnIndex;
                 if (columnIndex > 1)
                 {
-                    byte b = (byte)this.m_palCur.m_arDMX[columnIndex - 2];
+                    byte channel = (byte)this.m_palCur.m_arDMX[columnIndex - 2];
                     if (!(this.dgvActionList.Columns[columnIndex].HeaderText.Substring(0, 1).Equals("未")))
                     {
-                        this.m_arbyDMXList.Add(b);
+                        this.m_arbyDMXList.Add(channel);
                         int i = 0;
                         if (0 < this.m_arbyDMX.Count)
                         {
                             do
                             {
-                                if ((byte)this.m_arbyDMX[i] == b)
+                                if ((byte)this.m_arbyDMX[i] == channel)
                                 {
-                                    this.lbDMXNO.Items.Add(b + ":" + this.m_arsDMX[i]);
+                                    this.lbDMXNO.Items.Add(channel + ":" + this.m_arsDMX[i]);
                                     break;
                                 }
                                 i = i + 1;
@@ -682,7 +668,7 @@ namespace PersonalityEditor
                     this.dgvActionList.Columns.RemoveAt(columnIndex);
                     this.m_palCur.m_arDMX.RemoveAt(columnIndex - 2);
                     this.m_palCur.m_arVal.Clear();
-                    if ((this.m_palCur.m_arDMX.Count == 0))
+                    if (this.m_palCur.m_arDMX.Count == 0)
                     {
                         this.dgvActionList.Rows.Clear();
                         this.m_palCur.m_arPal.Clear();
@@ -700,15 +686,15 @@ namespace PersonalityEditor
 
         private void dgvActionList_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
         {
-            int num = 1;
+            int i = 1;
             if (1 < this.dgvActionList.Columns.Count)
             {
                 do
                 {
-                    this.dgvActionList.Rows[this.dgvActionList.Rows.Count - 1].Cells[num].ReadOnly = true;
-                    num = num + 1;
+                    this.dgvActionList.Rows[this.dgvActionList.Rows.Count - 1].Cells[i].ReadOnly = true;
+                    i = i + 1;
                 }
-                while (num < this.dgvActionList.Columns.Count);
+                while (i < this.dgvActionList.Columns.Count);
             }
         }
 
@@ -716,12 +702,12 @@ namespace PersonalityEditor
         {
             if (NewRowEdit.fnDefer(this.dgvActionList, e, dgvActionList_RowsAdded, dgvActionList_CellEndEdit))
                 return;
-            if ((this.m_palCur != null))
+            if (this.m_palCur != null)
             {
                 DataGridViewRow row = this.dgvActionList.Rows[e.RowIndex];
-                if ((e.ColumnIndex == 0))
+                if (e.ColumnIndex == 0)
                 {
-                    if ((row.Cells[0].Value != null))
+                    if (row.Cells[0].Value != null)
                     {
                         // 输入素材编号后开放本行其余单元格, 只给新开放的单元格填入初值
                         int i = 1;
@@ -735,30 +721,30 @@ namespace PersonalityEditor
                             i = i + 1;
                         }
                         while (i < this.dgvActionList.Columns.Count);
-                        byte b = byte.Parse(row.Cells[0].Value.ToString());
-                        if ((e.RowIndex < this.m_palCur.m_arPal.Count))
+                        byte number = byte.Parse(row.Cells[0].Value.ToString());
+                        if (e.RowIndex < this.m_palCur.m_arPal.Count)
                         {
-                            this.m_palCur.m_arPal[e.RowIndex] = b;
+                            this.m_palCur.m_arPal[e.RowIndex] = number;
                         }
                         else
                         {
-                            this.m_palCur.m_arPal.Add(b);
+                            this.m_palCur.m_arPal.Add(number);
                             this.m_palCur.m_arName.Add("");
                         }
                         this.fnWriteDMXPro();
                     }
                 }
-                else if ((e.ColumnIndex == 1))
+                else if (e.ColumnIndex == 1)
                 {
-                    int num = 0;
+                    int size = 0;
                     string text = (row.Cells[1].Value == null) ? "" : row.Cells[1].Value.ToString();
                     // 禁止出现非法字符, 并截掉大于32个半角英文长度的字符串
                     text = text.Replace(';', '_').Replace('"', '_').Replace('\'', '_');
                     int i = 0;
                     while (i < text.Length)
                     {
-                        num += (text[i] > 255u) ? 2 : 1;
-                        if (num > 32)
+                        size += (text[i] > 255) ? 2 : 1;
+                        if (size > 32)
                         {
                             text = text.Substring(0, i);
                             MessageBox.Show("字符串长度必须小于 32");
@@ -778,10 +764,10 @@ namespace PersonalityEditor
 
         private void btnDelAction_Click(object sender, EventArgs e)
         {
-            if ((this.m_palCur != null && this.dgvActionList.SelectedCells.Count > 0))
+            if (this.m_palCur != null && this.dgvActionList.SelectedCells.Count > 0)
             {
                 int rowIndex = this.dgvActionList.SelectedCells[0].RowIndex;
-                if ((this.dgvActionList.Rows[rowIndex].Cells[0].Value != null))
+                if (this.dgvActionList.Rows[rowIndex].Cells[0].Value != null)
                 {
                     this.dgvActionList.Rows.RemoveAt(rowIndex);
                     this.m_palCur.m_arPal.RemoveAt(rowIndex);
@@ -805,13 +791,13 @@ namespace PersonalityEditor
 
         private void btnSwop_Click(object sender, EventArgs e)
         {
-            if ((this.m_palCur != null && this.lbDMXNO.SelectedIndex >= 0 && this.dgvActionList.SelectedCells.Count > 0))
+            if (this.m_palCur != null && this.lbDMXNO.SelectedIndex >= 0 && this.dgvActionList.SelectedCells.Count > 0)
             {
                 int columnIndex = this.dgvActionList.SelectedCells[0].ColumnIndex;
                 if (columnIndex > 1)
                 {
                     byte oldChannel = (byte)this.m_palCur.m_arDMX[columnIndex - 2];
-                    if ((this.dgvActionList.Columns[columnIndex].HeaderText.Substring(0, 1).Equals("未")))
+                    if (this.dgvActionList.Columns[columnIndex].HeaderText.Substring(0, 1).Equals("未"))
                     {
                         this.dgvActionList.Columns[columnIndex].DefaultCellStyle.BackColor = this.dgvActionList.DefaultCellStyle.BackColor;
                         this.dgvActionList.Columns[columnIndex].DefaultCellStyle.ForeColor = this.dgvActionList.DefaultCellStyle.ForeColor;
@@ -836,15 +822,15 @@ namespace PersonalityEditor
                     }
                     int selectedIndex = this.lbDMXNO.SelectedIndex;
                     this.lbDMXNO.SelectedIndex = -1;
-                    byte b = (byte)this.m_arbyDMXList[selectedIndex];
-                    this.m_palCur.m_arDMX[columnIndex - 2] = b;
+                    byte newChannel = (byte)this.m_arbyDMXList[selectedIndex];
+                    this.m_palCur.m_arDMX[columnIndex - 2] = newChannel;
                     string text = "";
                     int j = 0;
                     if (0 < this.m_arbyDMX.Count)
                     {
                         do
                         {
-                            if ((b == (byte)this.m_arbyDMX[j]))
+                            if (newChannel == (byte)this.m_arbyDMX[j])
                             {
                                 text = (string)this.m_arsDMX[j];
                             }
@@ -854,15 +840,14 @@ namespace PersonalityEditor
                     }
                     this.m_arbyDMXList.RemoveAt(selectedIndex);
                     this.lbDMXNO.Items.RemoveAt(selectedIndex);
-                    this.dgvActionList.Columns[columnIndex].HeaderText = b + ":" + text;
+                    this.dgvActionList.Columns[columnIndex].HeaderText = newChannel + ":" + text;
                 }
             }
         }
 
-        [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
