@@ -230,7 +230,7 @@ namespace PersonalityEditor
 			this.btnSwop.TabIndex = 88;
 			this.btnSwop.Text = "<<\r\n>>";
 			this.btnSwop.UseVisualStyleBackColor = true;
-			this.btnSwop.Click += new System.EventHandler(this.button1_Click);
+			this.btnSwop.Click += new System.EventHandler(this.btnSwop_Click);
 			// 
 			// dgvActionList
 			// 
@@ -580,8 +580,6 @@ namespace PersonalityEditor
             byte	byDMX, byDMXList;
             int		i, iIndex;
             bool	bFound;
-            decimal max;
-            System.Drawing.Color	ForeColor, BackColor;
 
             m_arbyDMXList.Clear();
             lbDMXNO.Items.Clear();
@@ -640,17 +638,14 @@ namespace PersonalityEditor
                     if (i < 0)
                     {
                         Numcol.HeaderText = "未找到 : " + byDMX;
-                        BackColor = System.Drawing.Color.Red;
-                        Numcol.DefaultCellStyle.BackColor = BackColor;
-                        ForeColor = System.Drawing.Color.White;
-                        Numcol.DefaultCellStyle.ForeColor = ForeColor; 
+                        Numcol.DefaultCellStyle.BackColor = System.Drawing.Color.Red;
+                        Numcol.DefaultCellStyle.ForeColor = System.Drawing.Color.White;
                     }
                     else
                         Numcol.HeaderText = byDMX.ToString() + ":" + (string)m_arsDMX[i];
 
                     Numcol.ReadOnly = true;
-                    max = (decimal)iDMX;
-                    Numcol.Maximum = max;
+                    Numcol.Maximum = iDMX;
                     dgvActionList.Columns.Add(Numcol);
                 }
             }
@@ -682,10 +677,8 @@ namespace PersonalityEditor
 				m_arbyDMXList.RemoveAt(iIndex);		// 从未使用的DMX通道中移除此通道
 				lbDMXNO.Items.RemoveAt(iIndex);
 
-				decimal max;
 				dgvColumns.HeaderText = byDMX.ToString() + ":" + sName;
-				max = (decimal)iDMX;
-				dgvColumns.Maximum = max;
+				dgvColumns.Maximum = iDMX;
 				dgvColumns.ReadOnly=true;
 				dgvActionList.CurrentCell=null;		// Mono leaves the placeholder out of a new column while the current cell is in it
 				dgvActionList.Columns.Add(dgvColumns);		// 添加一个同名列标题
@@ -910,7 +903,7 @@ namespace PersonalityEditor
 										// 如果循环列表中没有此通道则发生错误
 
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void btnSwop_Click(object sender, System.EventArgs e)
 		{
 			if (m_macCur!=null && lbDMXNO.SelectedIndex>=0 && dgvActionList.SelectedCells.Count>0)
 			{

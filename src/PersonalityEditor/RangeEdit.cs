@@ -90,7 +90,7 @@ namespace PersonalityEditor
                 String stemp;
                 if (dgvActionList.Rows[e.RowIndex].Cells[2].Value != null)
                 {
-                    stemp = (String)dgvActionList.Rows[e.RowIndex].Cells[2].Value.ToString();
+                    stemp = dgvActionList.Rows[e.RowIndex].Cells[2].Value.ToString();
                 }
                 else
                 {

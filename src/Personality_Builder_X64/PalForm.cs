@@ -584,7 +584,7 @@ namespace Personality_Builder_X64
             {
                 // Channel column: writes the parsed byte straight into m_arVal at row * channel
                 // count + column - 2. With 3 channels, row 1 column 4 is index 5.
-                m_palCur.m_arVal[(e.RowIndex * m_palCur.m_arDMX.Count) + e.ColumnIndex - 2] = (byte)(byte.Parse(dgvActionList.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString()));
+                m_palCur.m_arVal[(e.RowIndex * m_palCur.m_arDMX.Count) + e.ColumnIndex - 2] = byte.Parse(dgvActionList.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString());
             }
         }
 
