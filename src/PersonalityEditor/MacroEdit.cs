@@ -570,6 +570,7 @@ namespace PersonalityEditor
 				}
 				else
 					dgvActionList.Columns[0].ReadOnly=false;
+				dgvActionList_RowsAdded(dgvActionList, new DataGridViewRowsAddedEventArgs(dgvActionList.NewRowIndex, 1));		// Mono raises no RowsAdded for the placeholder of a macro with no steps
 			}
 		}
 

@@ -439,6 +439,9 @@ namespace PersonalityEditor
                     this.dgvActionList.Columns[0].ReadOnly = false;
                     this.dgvActionList.Columns[1].ReadOnly = false;
                 }
+                // Mono raises no RowsAdded for the placeholder of a table with no rows, and opening the
+                // name column opens its name cell
+                this.dgvActionList_RowsAdded(this.dgvActionList, new DataGridViewRowsAddedEventArgs(this.dgvActionList.NewRowIndex, 1));
             }
         }
 
@@ -609,6 +612,8 @@ namespace PersonalityEditor
                 this.dgvActionList.Columns.Add(column);
                 this.dgvActionList.Columns[0].ReadOnly = false;
                 this.dgvActionList.Columns[1].ReadOnly = false;
+                // Opening the name column opens the placeholder's name cell too, so it is locked again
+                this.dgvActionList_RowsAdded(this.dgvActionList, new DataGridViewRowsAddedEventArgs(this.dgvActionList.NewRowIndex, 1));
                 int j = 0;
                 if (0 < this.dgvActionList.Rows.Count)
                 {

@@ -255,6 +255,9 @@ namespace Personality_Builder_X64
                 dgvActionList.Columns[0].ReadOnly = false;
                 dgvActionList.Columns[1].ReadOnly = false;
             }
+            // The placeholder is locked as RowsAdded locks it: Mono raises no RowsAdded for it when
+            // the table has no rows, and opening the name column above opens its name cell.
+            dgvActionList_RowsAdded(dgvActionList, new DataGridViewRowsAddedEventArgs(dgvActionList.NewRowIndex, 1));
         }
 
         private void btnAddDMXNO_Click(object sender, EventArgs e)
@@ -295,6 +298,8 @@ namespace Personality_Builder_X64
                 // (a locked column keeps its cells locked under Mono).
                 dgvActionList.Columns[0].ReadOnly = false;
                 dgvActionList.Columns[1].ReadOnly = false;
+                // Opening the name column opens the placeholder's name cell too, so it is locked again.
+                dgvActionList_RowsAdded(dgvActionList, new DataGridViewRowsAddedEventArgs(dgvActionList.NewRowIndex, 1));
 
                 // m_arDMX.Count was already increased, so Count + 1 is the new column's index: a
                 // table going from 2 to 3 channels fills column 4. Rows with a number get 0 in the

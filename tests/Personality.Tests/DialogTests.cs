@@ -38,6 +38,11 @@ namespace Personality.Tests
                 free.SelectedIndex = 0;
                 Ui.Click(dialog, "btnAddDMXNO");
                 DataGridView grid = Ui.Get<DataGridView>(dialog, "dgvActionList");
+                // Shown again with no steps, the new row opens with its action only.
+                Ui.Get<ListBox>(dialog, "lbMacro").SelectedIndex = -1;
+                Ui.Get<ListBox>(dialog, "lbMacro").SelectedIndex = 0;
+                grid.CurrentCell = grid.Rows[0].Cells[1];
+                Assert.False(grid.BeginEdit(true));
                 Ui.Edit(grid, 0, 0, "数据");
                 Ui.Edit(grid, 0, 1, 255);
                 Ui.Edit(grid, 0, 2, 128);
@@ -91,6 +96,8 @@ namespace Personality.Tests
                 free.SelectedIndex = 0;
                 Ui.Click(dialog, "btnAddDMXNO");
                 DataGridView grid = Ui.Get<DataGridView>(dialog, "dgvActionList");
+                grid.CurrentCell = grid.Rows[0].Cells[1];
+                Assert.False(grid.BeginEdit(true));
                 Ui.Edit(grid, 0, 0, 1);
                 Ui.Edit(grid, 0, 1, "Red'");
                 Ui.Edit(grid, 0, 2, 200);
@@ -135,6 +142,8 @@ namespace Personality.Tests
                 Ui.Get<ListBox>(dialog, "lbPalette").SelectedIndex = 0;
                 Assert.Empty(loaded.m_arPal);
                 Assert.Equal(1, grid.Rows.Count);
+                grid.CurrentCell = grid.Rows[0].Cells[1];
+                Assert.False(grid.BeginEdit(true));
                 Ui.Click(dialog, "btnDelete");
                 Assert.Same(table, Assert.Single(dialog.m_arpalList));
                 Assert.Equal(0, table.m_iIndex);

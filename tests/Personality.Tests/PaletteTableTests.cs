@@ -86,6 +86,8 @@ namespace Personality.Tests
                     dialog.lbPalette.SelectedIndex = 0;
                     Assert.Empty(dialog.m_palCur.m_arPal);
                     Assert.Equal(1, grid.Rows.Count);
+                    grid.CurrentCell = grid.Rows[0].Cells[1];
+                    Assert.False(grid.BeginEdit(true));
 
                     Ui.Click(dialog, "btnDelete");
                     CFPalette left = (CFPalette)Assert.Single(dialog.m_arpalList);
@@ -104,6 +106,8 @@ namespace Personality.Tests
                     dialog.btnNew.PerformClick();
                     free.SelectedIndex = 1;
                     Ui.Click(dialog, "btnAddDMXNO");
+                    grid.CurrentCell = grid.Rows[0].Cells[1];
+                    Assert.False(grid.BeginEdit(true));
                     Ui.Edit(grid, 0, 0, 3);
                     Assert.Equal(new object[] { (byte)3 }, dialog.m_palCur.m_arPal.ToArray());
 
